@@ -9,7 +9,9 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using BB2Replayer.UI;
 using BB2Replayer.Utils;
-using BB2Replayer.Database.ReportHelpers;
+using BB2Replayer.Database.Reports;
+using BB2Replayer.Database.ContentLeague;
+using BB2Replayer.Windows;
 using System.Collections.Generic;
 
 namespace BB2Replayer
@@ -23,7 +25,7 @@ namespace BB2Replayer
 
         public ObservableCollection<League> Leagues { get; set; }
         public ObservableCollection<Competition> Competitions { get; set; }
-        public ObservableCollection<TeamStanding> Standings { get; set; }
+        public ObservableCollection<Database.Reports.TeamStanding> Standings { get; set; }
         public ObservableCollection<MatchStanding> Matches { get; set; }
         public ObservableCollection<PlayerStatus> TeamInfo { get; set; }
 
@@ -42,13 +44,13 @@ namespace BB2Replayer
             // one line.
             var dateStr = Properties.Resources.BuildDate;
             dateStr = dateStr.Replace(Environment.NewLine, "");
-            String verStr = FileUtils.GetClientVersionString();
+            String verStr = FileUtils.GetBB2ReplayerVersionString();
             verStr = verStr.Substring(0, verStr.LastIndexOf('.'));
             String title = "BB2 Replayer " + verStr + " [Build: " + dateStr + "] ";
 
             Title = title;
             Logger = _logger;
-            Logger.LogLine("MainWindow created...");
+            Logger.Log("MainWindow created...");
 
             // Bindings in the XAML, such as Leagues and Logger.Text, resolve against this window.
             DataContext = this;
@@ -56,11 +58,11 @@ namespace BB2Replayer
             // The collections are shared with the DatabaseManager, so its Populate calls update
             // the lists in place.
             var app = Application.Current as App;
-            Leagues = app.DatabaseManager.Leagues;
-            Competitions = app.DatabaseManager.Competitions;
-            Standings = app.DatabaseManager.Standings;
-            Matches = app.DatabaseManager.Matches;
-            TeamInfo = app.DatabaseManager.TeamInfo;
+            Leagues = app.DatabaseManager.ObservableLeagues;
+            Competitions = app.DatabaseManager.ObservableCompetitions;
+            Standings = app.DatabaseManager.ObservableStandings;
+            Matches = app.DatabaseManager.ObservableMatches;
+            TeamInfo = app.DatabaseManager.ObservableTeamInfo;
         }
 
         /// <summary>
@@ -125,7 +127,7 @@ namespace BB2Replayer
 
             if (listView == null)
             {
-                UiUtils.ErrorMessage("Failed to find parent listView of collection changed event");
+                UiUtils.ErrorMessage(Logger, "Failed to find parent listView of collection changed event");
                 return;
             }
 
@@ -241,29 +243,29 @@ namespace BB2Replayer
 
             var league = listView.SelectedItem as League;
             var competition = listView.SelectedItem as Competition;
-            var standing = listView.SelectedItem as TeamStanding;
+            var standing = listView.SelectedItem as Database.Reports.TeamStanding;
             var matchStanding = listView.SelectedItem as MatchStanding;
             var playerStatus = listView.SelectedItem as PlayerStatus;
 
             if (competition != null)
             {
-                app.DatabaseManager.PopulateStandings(competition);
+                app.DatabaseManager.PopulateObservableStandings(competition);
             }
             else if (league != null)
             {
-                app.DatabaseManager.PopulateCompetitions(league.Id);
+                app.DatabaseManager.PopulateObservableCompetitions(league.Id);
             }
             else if (standing != null)
             {
                 // A standing without a team instance leaves the team info list unchanged.
                 if (standing.TeamInstance != null)
                 {
-                    app.DatabaseManager.PopulateTeamInfo(standing.TeamInstance);
+                    app.DatabaseManager.PopulateObservableTeamInfo(standing.TeamInstance);
                 }
             }
             else if (matchStanding == null && playerStatus == null)
             {
-                UiUtils.ErrorMessage("What? Unknown ListView SelectionChanged event. Selected index is " + listView.SelectedIndex);
+                UiUtils.ErrorMessage(Logger, "What? Unknown ListView SelectionChanged event. Selected index is " + listView.SelectedIndex);
             }
         }
 
@@ -326,15 +328,15 @@ namespace BB2Replayer
                     Logger.SetStatusBusy("Importing " + openFile.FileName + "...");
                     // ImportFile adds the chosen file to the database before it is parsed and
                     // shown.
-                    var parser = new Replay.ReplayParser(app.DatabaseManager.ImportFile(openFile.FileName));
+                    var parser = new Replay.ReplayParser(app.DatabaseManager.ImportFile(openFile.FileName), Logger, false);
                     var replayWindow = UiUtils.ActivateWindow<ReplayWindow>() as ReplayWindow;
                     replayWindow.SetReplayParser(parser);
                 }
             }
             catch (Exception ex)
             {
-                Logger.LogLine("Failed to open match: " + ex.Message);
-                FileUtils.SaveExceptionLog(ex, Logger.Text);
+                Logger.Log("Failed to open match: " + ex.Message);
+                FileUtils.SaveExceptionLog(Logger, ex, Logger.GetEntriesStringDump());
             }
 
             Logger.SetStatusReady();
@@ -349,7 +351,7 @@ namespace BB2Replayer
             {
                 Logger.SetStatusBusy("Converting " + openFile.FileName + "...");
                 // Unlike Open, this path has no try/catch.
-                var doc = XmlUtils.GetXmlDocFromBbrz(openFile.FileName);
+                var doc = XmlUtils.GetXmlDocFromFile(openFile.FileName);
                 var saveFile = new System.Windows.Forms.SaveFileDialog();
                 saveFile.Title = "Please choose a file to write formatted XML output to";
                 saveFile.FileName = "output.xml";
@@ -389,7 +391,7 @@ namespace BB2Replayer
                             }
                             catch (Exception ex)
                             {
-                                Logger.FailLine("Exception while importing folder: " + ex.Message);
+                                Logger.Error("Exception while importing folder: " + ex.Message);
                                 Logger.SetStatusReady();
                             }
                         }
@@ -409,7 +411,7 @@ namespace BB2Replayer
             }
             catch (Exception ex)
             {
-                Logger.FailLine("Exception while synchronizing with server: " + ex.Message);
+                Logger.Error("Exception while synchronizing with server: " + ex.Message);
                 Logger.SetStatusReady();
             }
         }
@@ -549,7 +551,7 @@ namespace BB2Replayer
                 case "OpenMatch":
                     {
                         Logger.SetStatusBusy("Opening match...");
-                        Logger.HeaderLine(Logger.TimeStampMs() + "Opening match");
+                        Logger.Header("Opening match");
                         var processThread = new System.Threading.Thread(
                             new System.Threading.ParameterizedThreadStart(
                                 (p) =>
@@ -560,25 +562,25 @@ namespace BB2Replayer
                                         this.Dispatcher.Invoke((Action)(() => {
                                             var app = Application.Current as App;
                                             var fe = app.DatabaseManager.GetFileEntryFromMatchId(standing.Id);
-                                            Logger.SetStatusBusy("Opening match..." + fe.fileName + "...");
-                                            Logger.LogLine(Logger.TimeStampMs() + "Starting ReplayParser");
-                                            var parser = new Replay.ReplayParser(fe);
-                                            Logger.LogLine(Logger.TimeStampMs() + "Parser completed");
+                                            Logger.SetStatusBusy("Opening match..." + fe.FileName + "...");
+                                            Logger.Log("Starting ReplayParser");
+                                            var parser = new Replay.ReplayParser(fe, Logger, false);
+                                            Logger.Log("Parser completed");
                                             var replayWindow = UiUtils.ActivateWindow<ReplayWindow>() as ReplayWindow;
-                                            Logger.LogLine(Logger.TimeStampMs() + "Replay window activated");
+                                            Logger.Log("Replay window activated");
                                             replayWindow.SetReplayParser(parser);
-                                            Logger.LogLine(Logger.TimeStampMs() + "Window parser updated");
+                                            Logger.Log("Window parser updated");
                                         }));
                                     }
                                     catch (Exception ex)
                                     {
                                         // Use UiUtils function for cross-thread UI op
-                                        UiUtils.ErrorMessage("Could not open match: " + ex.Message);
+                                        UiUtils.ErrorMessage(Logger, "Could not open match: " + ex.Message);
                                         Logger.SetStatusReady();
                                     }
                                     // This runs after both success and failure, so on failure
                                     // SetStatusReady is called twice.
-                                    Logger.LogLine(Logger.TimeStampMs() + "Match opened");
+                                    Logger.Log("Match opened");
                                     Logger.SetStatusReady();
                                 }
                             )
@@ -599,15 +601,15 @@ namespace BB2Replayer
 
                             var saveFile = new System.Windows.Forms.SaveFileDialog();
                             saveFile.Title = "Save replay as...";
-                            saveFile.FileName = fe.fileName;
+                            saveFile.FileName = fe.FileName;
                             if (System.Windows.Forms.DialogResult.OK == saveFile.ShowDialog())
                             {
-                                System.IO.File.Copy(fe.path, saveFile.FileName, true);
+                                System.IO.File.Copy(fe.Path, saveFile.FileName, true);
                             }
                         }
                         catch (Exception ex)
                         {
-                            UiUtils.ErrorMessage("Oops, failed to find match replay file: " + ex.Message);
+                            UiUtils.ErrorMessage(Logger, "Oops, failed to find match replay file: " + ex.Message);
                         }
                     }
                     // Break rather than return, so that the status set busy above is reset to
@@ -615,7 +617,7 @@ namespace BB2Replayer
                     break;
 
                 default:
-                    UiUtils.ErrorMessage("Unexpected context menu tag " + menuItem.Tag);
+                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + menuItem.Tag);
                     return;
             }
             Logger.SetStatusReady();
@@ -685,7 +687,7 @@ namespace BB2Replayer
                     reportType = ReportType.PlayerHallOfFame;
                     break;
                 default:
-                    UiUtils.ErrorMessage("Unexpected context menu tag " + menuItem.Tag);
+                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + menuItem.Tag);
                     break;
             }
             if (reportType != ReportType.Unknown)
@@ -752,17 +754,17 @@ namespace BB2Replayer
         }
 
         /// <summary>
-        /// Closing while busy asks the user for confirmation, and Cancel keeps the window open.
+        /// Closing while busy asks the user for confirmation, and No keeps the window open.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!Logger.StatusReady())
+            if (!Logger.StatusReady)
             {
                 var main = Application.Current as App;
                 var res = UiUtils.OKCancel("Application busy",
                     "Application is busy, and closing it now may cause loss of data. " +
                     "Are you sure you wish to proceed with closing the application?");
-                if (res == System.Windows.Forms.DialogResult.Cancel)
+                if (res == MessageBoxResult.No)
                 {
                     e.Cancel = true;
                 }
@@ -777,7 +779,7 @@ namespace BB2Replayer
         {
             // Normal UI events disabled while status busy, to prevent accidental
             // double-launch of heavy functions
-            if (Logger.StatusReady())
+            if (Logger.StatusReady)
             {
                 e.CanExecute = true;
             }

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using BB2Replayer.Gamedata;
 using BB2Replayer.Utils;
 using BB2Replayer.ViewModel;
 using System.Windows.Markup;
@@ -50,7 +49,7 @@ namespace BB2Replayer
 
 			if (listView == null)
 			{
-				UiUtils.ErrorMessage("Failed to find parent listView of collection changed event");
+				UiUtils.ErrorMessage(ViewModel.Logger, "Failed to find parent listView of collection changed event");
 				return;
 			}
 
@@ -90,7 +89,7 @@ namespace BB2Replayer
 			// Integer division: the usable height is truncated to an int before dividing by
 			// PitchRows, so cells are whole pixels and the grid never overflows the window; e.g.
 			// 680 usable over 15 rows gives 45. PitchRows must not be zero.
-			ViewModel.PitchCellSize = (int)(MainDockPanel.ActualHeight - MainMenu.ActualHeight - totalBorderThickness) / ViewModel.PitchRows;
+			ViewModel.Pitch.PitchCellSize = (int)(MainDockPanel.ActualHeight - MainMenu.ActualHeight - totalBorderThickness) / ViewModel.Pitch.PitchRows;
 		}
 
 		private void Border_MouseDown(object sender, MouseButtonEventArgs e)
@@ -113,7 +112,7 @@ namespace BB2Replayer
 				return;
 			}
 
-			UiUtils.ErrorMessage("Border tag = " + border.Tag);
+			UiUtils.ErrorMessage(ViewModel.Logger, "Border tag = " + border.Tag);
 		}
 
 		private void EventLogSelectionChanged(object sender, SelectionChangedEventArgs e)

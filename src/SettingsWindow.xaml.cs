@@ -80,14 +80,14 @@ namespace BB2Replayer
 				var result = UiUtils.YesNoCancel("Unsaved changes", "There are unsaved changes to settings, do you wish to save them before closing?");
 				switch (result)
 				{
-					case System.Windows.Forms.DialogResult.Yes:
-						app.Logger.SetStatusBusy("Applying settings...");
+					case MessageBoxResult.Yes:
+						app.MainWindowInstance.Logger.SetStatusBusy("Applying settings...");
 						app.Settings.Current = Staging;
-						app.Logger.SetStatusReady();
+						app.MainWindowInstance.Logger.SetStatusReady();
 						return;
-					case System.Windows.Forms.DialogResult.No:
+					case MessageBoxResult.No:
 						return;
-					case System.Windows.Forms.DialogResult.Cancel:
+					case MessageBoxResult.Cancel:
 						e.Cancel = true;
 						return;
 				}
@@ -112,9 +112,9 @@ namespace BB2Replayer
 		private void OKCommand_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			App app = Application.Current as App;
-			app.Logger.SetStatusBusy("Applying settings...");
+			app.MainWindowInstance.Logger.SetStatusBusy("Applying settings...");
 			app.Settings.Current = Staging;
-			app.Logger.SetStatusReady();
+			app.MainWindowInstance.Logger.SetStatusReady();
 			this.Close();
 		}
 
@@ -135,9 +135,9 @@ namespace BB2Replayer
 		private void ApplyCommand_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			App app = Application.Current as App;
-			app.Logger.SetStatusBusy("Applying settings...");
+			app.MainWindowInstance.Logger.SetStatusBusy("Applying settings...");
 			app.Settings.Current = Staging;
-			app.Logger.SetStatusReady();
+			app.MainWindowInstance.Logger.SetStatusReady();
 		}
 
 		private void CancelCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)

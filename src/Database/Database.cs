@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.Storage;
 using MessagePack;
 

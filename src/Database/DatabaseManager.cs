@@ -659,7 +659,7 @@ namespace BB2Replayer.Database
                     else
                     {
                         md5 = FileUtils.GetMd5SumStringOfFile(currentFile);
-                        this.FileList.SetFileListEntry(currentFile, md5);
+                        this.FileList.SetFileListEntry(currentFile, md5, fileEntry?.LeagueId);
                         updateList = true;
                     }
                     FileEntry file = new FileEntry

@@ -7,7 +7,7 @@ using BB2Replayer.Database.ContentTeam;
 using BB2Replayer.Database.Types;
 using MessagePack;
 
-namespace BB2Replayer.Database
+namespace BB2Replayer.Database.ContentPlayer
 {
     [Serializable]
     [MessagePackObject(false)]

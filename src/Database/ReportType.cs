@@ -1,7 +1,4 @@
 using BB2Replayer.Database.Reports;
-using BB2Replayer.DataAccess;
-using BB2Replayer.Database.ReportGeneration;
-using BB2Replayer.Helpers;
 using System.ComponentModel;
 
 namespace BB2Replayer.Database

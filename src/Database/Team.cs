@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.Database.ContentTeam;
 using BB2Replayer.Database.Types;
 using MessagePack;

@@ -1,4 +1,5 @@
 using BB2Replayer.Database;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.Utils;
 using System;
 using System.Collections.Generic;

@@ -359,7 +359,7 @@ namespace BB2Replayer.Replay
                 // up by one on each add and down by one on each remove.
                 case InducementCategoryType.BloodweiserBabe:
                     // the players are tracked by persons, so this needs to be parsed with total counts
-                    MatchParser.TeamParser team = match.GetTeamParser(entry.CoachSlot);
+                    TeamParser team = match.GetTeamParser(entry.CoachSlot);
                     team.Babes++;
                     events.Add(entry);
                     break;
@@ -398,7 +398,7 @@ namespace BB2Replayer.Replay
                     break; // this is handled by mercenary events
                 case InducementCategoryType.BloodweiserBabe:
                     // the players are tracked by persons, so this needs to be parsed with total counts
-                    MatchParser.TeamParser team = match.GetTeamParser(entry.CoachSlot);
+                    TeamParser team = match.GetTeamParser(entry.CoachSlot);
                     team.Babes--;
                     events.Add(entry);
                     break;
@@ -691,7 +691,7 @@ namespace BB2Replayer.Replay
                             {
                                 entry.Meteo = int.Parse(meteo["Meteo"].InnerText);
                             }
-                            WeatherType weatherT = (WeatherType)LuckParser.GetDiceSum(entry.ListDice);
+                            WeatherType weatherT = (WeatherType)LuckParser.GetDiceSum(entry.ListSubDice);
                             // The cast accepts any sum, so an undefined weather value is flagged
                             // on the entry but still recorded as a weather change.
                             if (!Enum.IsDefined(typeof(WeatherType), weatherT))

@@ -60,10 +60,10 @@ namespace BB2Replayer.Replay
             competitionParser.Log(Logger);
 
             teamParsers = new TeamParser[2];
-            ContentTeam.TeamMatch[] tempMatches = new ContentTeam.TeamMatch[2];
+            Database.ContentTeam.TeamMatch[] tempMatches = new Database.ContentTeam.TeamMatch[2];
             for (int i = 0; i < 2; i++)
             {
-                tempMatches[i] = new ContentTeam.TeamMatch();
+                tempMatches[i] = new Database.ContentTeam.TeamMatch();
                 teamParsers[i] = new TeamParser(i, Logger, doc, Match, competitionParser);
                 // The entry is stored before its stats are read below. The stats reach
                 // Team.TeamMatches only if TeamMatch is a class, so that both hold the same
@@ -196,7 +196,7 @@ namespace BB2Replayer.Replay
         {
             return competitionParser.Competition;
         }
-        public ContentCompetition.Round GetRound()
+        public Database.ContentLeague.ContentCompetition.Round GetRound()
         {
             return competitionParser.Round;
         }

@@ -1,4 +1,3 @@
-using BB2Replayer.Database.Standard;
 using BB2Replayer.Database.Types;
 using BB2Replayer.Utils;
 using System;

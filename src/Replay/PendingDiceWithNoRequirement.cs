@@ -1,10 +1,6 @@
 using BB2Replayer.Database;
-using BB2Replayer.Database.Standard;
 using BB2Replayer.Database.Types;
 using BB2Replayer.Replay.EventEntries;
-using BB2Replayer.Replay.Fumbbl;
-using BB2Replayer.Replay.Phases;
-using BB2Replayer.Replay.Skills;
 using BB2Replayer.Replay.Types;
 using BB2Replayer.Utils;
 using System;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BB2Replayer.Utils;
 using BB2Replayer.Database;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.UI;
 
 namespace BB2Replayer.Replay

@@ -1,4 +1,5 @@
 using BB2Replayer.Database;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.Database.ContentLeague;
 using BB2Replayer.Database.ContentTeam;
 using BB2Replayer.Database.Types;

@@ -41,7 +41,7 @@ namespace BB2Replayer.Storage
                 // List my files
                 try
                 {
-                    logger.SetStatusBusy("Synchronizing with server...", blockUi: true, showProgressBar: true);
+                    logger.SetStatusBusy("Synchronizing with server...", true, true);
                     Connect(settings.GetServerIP(), settings.GetPort());
 
                     logger.SetStatusBusy("Synchronizing with server... sending list of files");
@@ -138,7 +138,7 @@ namespace BB2Replayer.Storage
             if (heavyDebugLog) logger.Bold("Sending my league names");
 
             Message msg = new Message();
-            List<string> leagueNames = db.GetLeagueNames();
+            List<KeyValuePair<int, string>> leagueNames = db.GetLeagueNames();
             msg.CreateMyLeagueNames(leagueNames);
             SendMessage(msg);
         }

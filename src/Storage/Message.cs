@@ -236,6 +236,67 @@ namespace BB2Replayer.Storage
 		}
 
 		/// <summary>
+		/// Creates a "Send File" type of message. Payload layout is md5, league id, competition id,
+		/// round id, byte length and UTF-8 bytes of the file name, then the file contents.
+		/// </summary>
+		public void CreateSendFile(string md5, int leagueId, int competitionId, int roundId, string fileName, byte[] bytes)
+		{
+			SetCommonHeaderFields();
+			msgHeader.type = (int)MsgType.SendFile;
+			byte[] nameBytes = Encoding.UTF8.GetBytes(fileName);
+			msgHeader.size = MD5_BYTE_SIZE + 4 * 4 + nameBytes.Length + bytes.Length;
+			data = new byte[msgHeader.size];
+
+			int[] temp = { leagueId, competitionId, roundId, nameBytes.Length };
+			Buffer.BlockCopy(FileUtils.GetByteArrayFromHexString(md5), 0, data, 0, MD5_BYTE_SIZE);
+			Buffer.BlockCopy(temp, 0, data, MD5_BYTE_SIZE, 4 * 4);
+			Buffer.BlockCopy(nameBytes, 0, data, MD5_BYTE_SIZE + 4 * 4, nameBytes.Length);
+			Buffer.BlockCopy(bytes, 0, data, MD5_BYTE_SIZE + 4 * 4 + nameBytes.Length, bytes.Length);
+		}
+
+		/// <summary>
+		/// Reads the payload of a "Send File" message, as laid out by <see cref="CreateSendFile"/>.
+		/// </summary>
+		/// <returns>The file contents</returns>
+		public byte[] ReadSendFile(out string md5, out int leagueId, out int competitionId, out int roundId, out string fileName)
+		{
+			byte[] md5Bytes = new byte[MD5_BYTE_SIZE];
+			Buffer.BlockCopy(data, 0, md5Bytes, 0, MD5_BYTE_SIZE);
+			md5 = FileUtils.GetStringFromByteArray(md5Bytes);
+			leagueId = BitConverter.ToInt32(data, MD5_BYTE_SIZE);
+			competitionId = BitConverter.ToInt32(data, MD5_BYTE_SIZE + 4);
+			roundId = BitConverter.ToInt32(data, MD5_BYTE_SIZE + 8);
+			int nameSize = BitConverter.ToInt32(data, MD5_BYTE_SIZE + 12);
+			fileName = Encoding.UTF8.GetString(data, MD5_BYTE_SIZE + 4 * 4, nameSize);
+
+			byte[] bytes = new byte[data.Length - MD5_BYTE_SIZE - 4 * 4 - nameSize];
+			Buffer.BlockCopy(data, MD5_BYTE_SIZE + 4 * 4 + nameSize, bytes, 0, bytes.Length);
+			return bytes;
+		}
+
+		/// <summary>
+		/// Creates a "Send Report" type of message. Payload layout is md5, then byte length and
+		/// UTF-8 bytes of the report key, then byte length and UTF-8 bytes of the report text.
+		/// </summary>
+		/// <param name="report">The report to send</param>
+		public void CreateSendReport(Database.Report report)
+		{
+			SetCommonHeaderFields();
+			msgHeader.type = (int)MsgType.SendReport;
+			byte[] keyBytes = Encoding.UTF8.GetBytes(report.GetReportKey());
+			byte[] textBytes = Encoding.UTF8.GetBytes(report.Text);
+			msgHeader.size = MD5_BYTE_SIZE + 4 + keyBytes.Length + 4 + textBytes.Length;
+			data = new byte[msgHeader.size];
+
+			int[] temp = { keyBytes.Length, textBytes.Length };
+			Buffer.BlockCopy(FileUtils.GetByteArrayFromHexString(report.Md5), 0, data, 0, MD5_BYTE_SIZE);
+			Buffer.BlockCopy(temp, 0, data, MD5_BYTE_SIZE, 4);
+			Buffer.BlockCopy(keyBytes, 0, data, MD5_BYTE_SIZE + 4, keyBytes.Length);
+			Buffer.BlockCopy(temp, 4, data, MD5_BYTE_SIZE + 4 + keyBytes.Length, 4);
+			Buffer.BlockCopy(textBytes, 0, data, MD5_BYTE_SIZE + 4 + keyBytes.Length + 4, textBytes.Length);
+		}
+
+		/// <summary>
 		/// Creates a "Request League Files" type of message.
 		/// </summary>
 		/// <param name="leagues">A list of integers representing the league ids</param>

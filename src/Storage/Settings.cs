@@ -123,7 +123,8 @@ namespace BB2Replayer.Storage
             try
             {
                 string Documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                settingsFilePath = Documents + "\\bb2replayer";
+                SettingsFolder = Documents + "\\bb2replayer";
+                settingsFilePath = SettingsFolder + @"\" + settingsFile;
                 Current.DataDir = Documents + "\\bb2replayer\\data";
                 Current.DataDirLastImported = new DateTime(0);
                 Current.DefaultServer = builtinServer;

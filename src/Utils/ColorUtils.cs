@@ -4,7 +4,7 @@ using System.Windows.Media;
 
 namespace BB2Replayer.Utils
 {
-  public class ColorUtils
+  public static class ColorUtils
   {
     /// <summary>
     /// All components are in 0..1. H is a fraction of a full turn, not degrees.
@@ -48,7 +48,7 @@ namespace BB2Replayer.Utils
     /// Pure blue (0,0,255) gives d = 1 and H = (0 - 0) / 1 + 4 = 4, which becomes 4/6, about 0.667.
     /// A grey has max equal to min, so both H and S are 0.
     /// </summary>
-    public static HsvColor RgbToHsv(Color rgb)
+    public static HsvColor RgbToHsv(this Color rgb)
     {
       double r = rgb.R / 255.0;
       double g = rgb.G / 255.0;
@@ -126,7 +126,7 @@ namespace BB2Replayer.Utils
       return HsvToRgb(h, s, v, 1.0);
     }
 
-    public static Color HsvToRgb(HsvColor hsv)
+    public static Color HsvToRgb(this HsvColor hsv)
     {
       return HsvToRgb(hsv.H, hsv.S, hsv.V, 1.0);
     }

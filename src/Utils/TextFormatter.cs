@@ -53,8 +53,9 @@ namespace BB2Replayer.Utils
                 }
                 catch (Exception ex)
                 {
-                    UiUtils.ErrorMessage("Could not format text: " + ex.Message + "\n--------------------\n" + text);
-                    FileUtils.SaveExceptionLog(ex, text);
+                    var logger = (Application.Current as App).MainWindowInstance.Logger;
+                    UiUtils.ErrorMessage(logger, "Could not format text: " + ex.Message + "\n--------------------\n" + text);
+                    FileUtils.SaveExceptionLog(logger, ex, text);
                 }
             }
         }

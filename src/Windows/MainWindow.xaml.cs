@@ -23,6 +23,8 @@ using System.Threading;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using System.Collections.Specialized;
+using TeamStanding = BB2Replayer.Database.Reports.TeamStanding;
+using PlayerStatus = BB2Replayer.Database.Reports.PlayerStatus;
 
 namespace BB2Replayer.Windows
 {
@@ -456,7 +458,7 @@ namespace BB2Replayer.Windows
                     try
                     {
                         DatabaseManager databaseManager = app.DatabaseManager;
-                        var parser = new ReplayParser(databaseManager.ImportFile(dlgOpen.FileName), Logger);
+                        var parser = new ReplayParser(databaseManager.ImportFile(dlgOpen.FileName), Logger, false);
 
                         // The database is saved only after the parser is built. A failed parse
                         // jumps to the catch without saving, and the status is reset either way.
@@ -707,7 +709,7 @@ namespace BB2Replayer.Windows
                     try
                     {
                         Logger.SetStatusBusy("Opening match - parsing data...", false, false);
-                        var parser = new ReplayParser(entry, Logger);
+                        var parser = new ReplayParser(entry, Logger, false);
 
                         databaseManager.SaveDatabase();
 

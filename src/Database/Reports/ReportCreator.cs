@@ -219,7 +219,7 @@ namespace BB2Replayer.Database.Reports
             report.ColumnAlignments(2, 1, 0);
             report.ColumnBolds(0, 1, 0);
             report.NewRow("Bold", "", "", "Match Luck", "");
-            report.NewRow("Bold", "", home.Name.GetShortName(), "Teams", away.Name.GetShortName());
+            report.NewRow("Bold", "", StringUtils.GetShortName(home.Name), "Teams", StringUtils.GetShortName(away.Name));
             // The rows follow the declaration order of LuckType. Adding a value to that enum adds
             // a row here.
             foreach (LuckType luckType in Enum.GetValues(typeof(LuckType)))
@@ -417,7 +417,7 @@ namespace BB2Replayer.Database.Reports
 
             // Rounds are ordered by their dictionary key, but the heading shows round.Value.Id.
             // The two can differ if a key does not match its round's Id.
-            foreach (KeyValuePair<int, ContentCompetition.Round> round in competition.Rounds.OrderBy(key => key.Key))
+            foreach (KeyValuePair<int, ContentLeague.ContentCompetition.Round> round in competition.Rounds.OrderBy(key => key.Key))
             {
                 // A table started with "NewRow" opens a new line of rounds, and the next two
                 // rounds are added beside it. Round keys 1 to 6 give two lines, [1, 2, 3] and [4,

@@ -1,4 +1,5 @@
 using BB2Replayer.Database.ContentLeague;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.Utils;
 using System;
 using System.Collections.Generic;
@@ -291,7 +292,7 @@ namespace BB2Replayer.Database.Reports
             // Rounds are processed in key order, so the fields that are overwritten rather than
             // summed (Coach, TeamInstance, Race, TeamValue) end with the values of the last match
             // processed.
-            foreach (KeyValuePair<int, ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
+            foreach (KeyValuePair<int, ContentLeague.ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
             {
                 foreach (Match match in pair.Value.GetMatches())
                 {
@@ -435,7 +436,7 @@ namespace BB2Replayer.Database.Reports
         public static List<KeyValuePair<int, PlayerStanding>> GetPlayerStandings(ContentLeague.Competition competition)
         {
             Dictionary<int, PlayerStanding> standings = new Dictionary<int, PlayerStanding>();
-            foreach (KeyValuePair<int, ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
+            foreach (KeyValuePair<int, ContentLeague.ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
             {
                 foreach (Match match in pair.Value.GetMatches())
                 {
@@ -478,7 +479,7 @@ namespace BB2Replayer.Database.Reports
         public static List<MatchStanding> GetMatchStandings(ContentLeague.Competition competition)
         {
             List<MatchStanding> matches = new List<MatchStanding>();
-            foreach (KeyValuePair<int, ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
+            foreach (KeyValuePair<int, ContentLeague.ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
             {
                 foreach (Match match in pair.Value.GetMatches())
                 {
@@ -539,7 +540,7 @@ namespace BB2Replayer.Database.Reports
         {
             List<int> buriedPlayers = new List<int>();
             List<PlayerStatus> list = new List<PlayerStatus>();
-            foreach (KeyValuePair<int, ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
+            foreach (KeyValuePair<int, ContentLeague.ContentCompetition.Round> pair in competition.Rounds.OrderBy(key => key.Key))
             {
                 foreach (Match match in pair.Value.GetMatches())
                 {

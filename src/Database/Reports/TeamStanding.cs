@@ -1,8 +1,3 @@
-using BB2Replayer.DataAccess;
-using BB2Replayer.Database.ReportGeneration;
-using BB2Replayer.Helpers;
-using BB2Replayer.Localisation;
-using BB2Replayer.ReplaySources;
 using BB2Replayer.Utils;
 
 namespace BB2Replayer.Database.Reports

@@ -1,4 +1,4 @@
-using BB2Replayer.Utils.Extensions;
+using static BB2Replayer.Utils.Extensions;
 
 namespace BB2Replayer.Database.Types
 {

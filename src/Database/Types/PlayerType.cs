@@ -1,5 +1,5 @@
 using BB2Replayer.Utils;
-using BB2Replayer.Utils.Extensions;
+using static BB2Replayer.Utils.Extensions;
 using System.ComponentModel;
 
 namespace BB2Replayer.Database.Types

@@ -464,14 +464,14 @@ namespace BB2Replayer.Replay.EventEntries
                             switch (res.RequestType)
                             {
                                 case ResultRequestType.Outcome:
-                                    AddLine(name + " chooses " + res.CoachChoices.ListDices.GetBlockDiceString());
+                                    AddLine(name + " chooses " + LuckParser.GetBlockDiceString(res.CoachChoices.ListDices));
                                     break;
                                 case ResultRequestType.ChooseWhetherToReroll:
-                                    AddLine(name + " blocks " + nameto + " with less strength: " + res.CoachChoices.ListDices.GetBlockDiceString() + GetRerollString(res));
+                                    AddLine(name + " blocks " + nameto + " with less strength: " + LuckParser.GetBlockDiceString(res.CoachChoices.ListDices) + GetRerollString(res));
                                     break;
                                 case ResultRequestType.ChooseDiceNoRR:
                                 case ResultRequestType.ChooseDiceOrRR:
-                                    AddLine(name + " blocks " + nameto + ": " + res.CoachChoices.ListDices.GetBlockDiceString() + GetRerollString(res));
+                                    AddLine(name + " blocks " + nameto + ": " + LuckParser.GetBlockDiceString(res.CoachChoices.ListDices) + GetRerollString(res));
                                     break;
                                 case ResultRequestType.ChooseCell:
                                 case ResultRequestType.ChooseCell2:
