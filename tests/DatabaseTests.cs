@@ -58,8 +58,8 @@ namespace BB2Replayer.Tests
             var t = back.Teams[501];
             Assert.Equal(("alice", 1001, 1), (t.CoachName, Assert.Single(t.PlayerLobbyIds), t.TeamMatches["5e6f"].InflictedTouchdowns));
             var p = back.Players[1001].PlayerMatches["5e6f"];
-            Assert.Equal((PlayerType.Lineman, 9, CasualtyType.BrokenRibs, SkillType.Stunty),
-                (back.Players[1001].Type, p.StatsEnd.SPP, Assert.Single(p.StatsEnd.Casualties), Assert.Single(p.Skills)));
+            Assert.Equal((PlayerType.Lineman, 1, 9, CasualtyType.BrokenRibs, SkillType.Stunty),
+                (back.Players[1001].Type, p.InflictedTouchdowns, p.StatsEnd.SPP, Assert.Single(p.StatsEnd.Casualties), Assert.Single(p.Skills)));
             Assert.Equal("/x/m.bbrz", back.Files["md5"].Path);
         }
 

@@ -248,7 +248,7 @@ namespace BB2Replayer.Tests
             Assert.Equal(CasualtyType.SmashedCollarBone, EventBoardAction.GetCasualtyType(58));
             Assert.Equal(CasualtyType.Dead, EventBoardAction.GetCasualtyType(61));
             Assert.Equal(CasualtyType.Dead, EventBoardAction.GetCasualtyType(69));
-            foreach (int bad in new[] { 10, 19, 40, 49, 59, 70 })
+            foreach (int bad in new[] { 10, 19, 39, 40, 49, 59, 70 })
                 Assert.ThrowsAny<Exception>(() => EventBoardAction.GetCasualtyType(bad));
 
             string ribs = CasualtyType.BrokenRibs.GetLabel();
