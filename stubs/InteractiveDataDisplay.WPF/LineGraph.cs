@@ -22,7 +22,6 @@ namespace InteractiveDataDisplay.WPF
         public void Plot(IEnumerable x, IEnumerable y)
         {
             points = x.Cast<object>().Zip(y.Cast<object>(), (a, b) => new Point(Convert.ToDouble(a), Convert.ToDouble(b))).ToList();
-            (Parent as UIElement ?? this).InvalidateVisual();
             foreach (var graph in Siblings())
                 graph.InvalidateVisual();
         }

@@ -55,7 +55,6 @@ void Serve(NetworkStream stream)
 
 bool Handle(Stream stream, MsgType type, BinaryReader r)
 {
-	int count = (int)r.BaseStream.Length / 16;
 	switch (type)
 	{
 		case MsgType.Hello:
@@ -63,7 +62,7 @@ bool Handle(Stream stream, MsgType type, BinaryReader r)
 			Send(stream, MsgType.ReplyOk, w => { });
 			break;
 		case MsgType.MyFiles:
-			var missing = Md5s(r, count).Where(m => { lock (state) return !state.Files.ContainsKey(m); }).ToList();
+			var missing = Md5s(r).Where(m => { lock (state) return !state.Files.ContainsKey(m); }).ToList();
 			Send(stream, MsgType.WantFiles, w => missing.ForEach(m => w.Write(Convert.FromHexString(m))));
 			break;
 		case MsgType.SendFile:
@@ -101,7 +100,7 @@ bool Handle(Stream stream, MsgType type, BinaryReader r)
 			});
 			break;
 		case MsgType.WantFiles:
-			foreach (string m in Md5s(r, count))
+			foreach (string m in Md5s(r))
 			{
 				FileInfoEntry f;
 				lock (state) f = state.Files[m];
@@ -119,7 +118,7 @@ bool Handle(Stream stream, MsgType type, BinaryReader r)
 			}
 			break;
 		case MsgType.MyReports:
-			var lacking = Md5s(r, count).Where(m => { lock (state) return !state.Reports.Values.Any(rep => rep.Md5 == m); }).ToList();
+			var lacking = Md5s(r).Where(m => { lock (state) return !state.Reports.Values.Any(rep => rep.Md5 == m); }).ToList();
 			Send(stream, MsgType.WantReports, w => lacking.ForEach(m => w.Write(Convert.FromHexString(m))));
 			break;
 		case MsgType.SendReport:
@@ -137,9 +136,9 @@ bool Handle(Stream stream, MsgType type, BinaryReader r)
 	return true;
 }
 
-List<string> Md5s(BinaryReader r, int count)
+List<string> Md5s(BinaryReader r)
 {
-	return Enumerable.Range(0, count).Select(i => Convert.ToHexStringLower(r.ReadBytes(16))).ToList();
+	return Enumerable.Range(0, (int)r.BaseStream.Length / 16).Select(i => Convert.ToHexStringLower(r.ReadBytes(16))).ToList();
 }
 
 void Send(Stream stream, MsgType type, Action<BinaryWriter> writePayload)
