@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml;
+using BB2Replayer.Database.ContentPlayer;
 using BB2Replayer.Database.Types;
 using BB2Replayer.Replay;
 using BB2Replayer.Replay.EventEntries;
@@ -181,6 +182,19 @@ namespace BB2Replayer.Tests
             Assert.Equal("[Pow]+[Push]", LuckParser.GetBlockDiceString(new List<int> { pow, push, 0, 0 }));
             Assert.Equal("[Pow]", LuckParser.GetBlockDiceString(new List<int> { pow, 99 }));
             Assert.ThrowsAny<Exception>(() => LuckParser.GetBlockDiceString(new List<int> { -1, pow }));
+        }
+
+        [Fact]
+        public void BlockPlayer_BlitzIsABlock_MightyBlowCountsForBlocksOnly()
+        {
+            var player = new PlayerParser();
+            var playerMatch = new PlayerMatch();
+            playerMatch.Skills.Add(SkillType.MightyBlow);
+            player.Player.PlayerMatches["m"] = playerMatch;
+            // EventBoardActionParser makes a block player for every blitz.
+            Assert.True(new BlockPlayerInstance(player, BoardActionType.Blitz).MightyBlowSkill);
+            Assert.False(new BlockPlayerInstance(player, BoardActionType.Foul).MightyBlowSkill);
+            Assert.ThrowsAny<Exception>(() => new BlockPlayerInstance(player, BoardActionType.Move));
         }
 
         static BoardActionResult Roll(RollType type, int requirement, int[] dice, int modifier = 0, SkillType? firstSkill = null)

@@ -1003,6 +1003,7 @@ namespace BB2Replayer.Replay
             {
                 case RollStatusType.NotReRolled:
                     return;
+                case RollStatusType.NoReRollUsed:
                 case RollStatusType.Final:
                 case RollStatusType.TeamReRolled:
                 case RollStatusType.ReRolledWithSkill:
@@ -1195,6 +1196,7 @@ namespace BB2Replayer.Replay
                     return null;
                 case RollStatusType.NotReRolledWithSkill:
                     return null;
+                case RollStatusType.NoReRollUsed:
                 case RollStatusType.Final:
                 case RollStatusType.TeamReRolled:
                 case RollStatusType.ReRolledWithSkill:
@@ -1269,6 +1271,7 @@ namespace BB2Replayer.Replay
                     return null;
                 case RollStatusType.NotReRolledWithSkill:
                     return null;
+                case RollStatusType.NoReRollUsed:
                 case RollStatusType.Final:
                 case RollStatusType.TeamReRolled:
                 case RollStatusType.ReRolledWithSkill:

@@ -4,7 +4,8 @@ namespace BB2Replayer.Replay.Types
 {
     /// <summary>
     /// The ActionType of a RulesEventBoardAction. The code gives no numbers for these, so the
-    /// members are numbered in declaration order from 0.
+    /// members are numbered in declaration order from 0. BlitzBlock is another name for Blitz:
+    /// the two are one action.
     /// </summary>
     public enum BoardActionType
     {
@@ -12,9 +13,9 @@ namespace BB2Replayer.Replay.Types
         Block,
         Blitz,
         [Label("Blitz Block")]
-        BlitzBlock,
+        BlitzBlock = Blitz,
         [Label("Multiple Block")]
-        MultipleBlock,
+        MultipleBlock = 4,
         Stab,
         [Label("Multiple Block Stab")]
         MultipleBlockStab,
