@@ -25,5 +25,10 @@ namespace BB2Replayer.UI
         public string FontWeight { get; set; }
         public ThemeColour ThemeCol { get; set; }
         public LogEntryType Type { get; set; }
+
+        public override string ToString()
+        {
+            return Text;
+        }
     }
 }

@@ -47,6 +47,8 @@ namespace BB2Replayer.Windows
             if (box.IsChecked == true)
             {
                 app.Settings.SubscribeLeague(id);
+                // SubscribeLeague leaves the saving to its caller.
+                app.Settings.Save();
             }
             else
             {

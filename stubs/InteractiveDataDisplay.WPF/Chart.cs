@@ -19,6 +19,8 @@ namespace InteractiveDataDisplay.WPF
         public Chart()
         {
             var panel = new FrameworkElementFactory(typeof(DockPanel));
+            // A transparent background so that a click on the empty plot area reaches the chart.
+            panel.SetValue(Panel.BackgroundProperty, System.Windows.Media.Brushes.Transparent);
             var title = new FrameworkElementFactory(typeof(ContentPresenter));
             title.SetValue(DockPanel.DockProperty, Dock.Top);
             title.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(TitleProperty));
