@@ -197,6 +197,28 @@ namespace BB2Replayer.Tests
             Assert.ThrowsAny<Exception>(() => new BlockPlayerInstance(player, BoardActionType.Move));
         }
 
+        [Fact]
+        public void PitchInvasion_StunnedOnlyWhenTheRollSaysSo()
+        {
+            var player = new PlayerParser();
+            player.Player.Name = "Ann";
+            var roll = new EventPlayerInvaded { PlayerParser = player, Die = 3, Stunned = 0 };
+            Assert.Equal("Pitch invasion roll for Ann 6+: [3], Failure!", roll.GetText());
+            roll.Die = 6;
+            roll.Stunned = 1;
+            Assert.Equal("Pitch invasion roll for Ann 6+: [6], Success! Ann is stunned.", roll.GetText());
+        }
+
+        [Fact]
+        public void MatchState_FirstHalfUntilHalfTimeTurnEnd()
+        {
+            var state = new MatchState();
+            Assert.Equal(0, state.GetCurrentHalf(40));
+            state.EndTurn(30, 0, (int)TurnType.HALF, 0);
+            Assert.Equal(0, state.GetCurrentHalf(29));
+            Assert.Equal(1, state.GetCurrentHalf(30));
+        }
+
         static BoardActionResult Roll(RollType type, int requirement, int[] dice, int modifier = 0, SkillType? firstSkill = null)
         {
             var res = new BoardActionResult(new EventBoardAction(0, null, null))

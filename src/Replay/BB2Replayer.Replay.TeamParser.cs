@@ -89,6 +89,7 @@ namespace BB2Replayer.Replay
         public int Popularity { get; set; }
         public int Cheerleaders { get; set; }
         public int AssistantCoaches { get; set; }
+        public int Wizards { get; set; }
 
         public int FAME { get; set; }
         public int Babes { get; set; }
@@ -183,7 +184,7 @@ namespace BB2Replayer.Replay
                     AssistantCoaches = Int32.Parse(data["AssistantCoaches"].InnerText);
 
                 if (data["Wizards"] != null)
-                    AssistantCoaches = Int32.Parse(data["Wizards"].InnerText);
+                    Wizards = Int32.Parse(data["Wizards"].InnerText);
 
                 if (data["Name"] != null)
                     Team.Name = data["Name"].InnerText;

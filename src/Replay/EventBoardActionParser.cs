@@ -447,13 +447,15 @@ namespace BB2Replayer.Replay
                             // attacker holds it.
                             if (result.RollType == RollType.FollowUp && result.RequestType == 0 && result.ResultType == 0)
                             {
-                                Vec2i followable = result.CoachChoices.ListCells[0];
+                                Vec2i followable = result.CoachChoices.ListCells.FirstOrDefault();
                                 if (result.CoachChoices.ListCells.Count < 1)
                                 { entry.AddError("No cells in coachchoices in " + entry.ActionType + ", rolltype " + result.RollType + ", RequestType " + result.RequestType); }
                                 else
-                                { entry.PlayerParser.AddPositionEvent(events.Count, followable.X, followable.Y); }
-                                if (ball.GetPossession(events.Count) == entry.PlayerParser)
-                                { ball.AddPositionEvent(events.Count, followable.X, followable.Y); }
+                                {
+                                    entry.PlayerParser.AddPositionEvent(events.Count, followable.X, followable.Y);
+                                    if (ball.GetPossession(events.Count) == entry.PlayerParser)
+                                    { ball.AddPositionEvent(events.Count, followable.X, followable.Y); }
+                                }
                             }
 
                             // A push chain builds up over several PushBack results. The first push
@@ -465,7 +467,7 @@ namespace BB2Replayer.Replay
                             // (6,5) and C at (7,5).
                             if (result.RollType == RollType.PushBack && result.RequestType == 0)
                             {
-                                Vec2i pushable = result.CoachChoices.ListCells[0];
+                                Vec2i pushable = result.CoachChoices.ListCells.FirstOrDefault();
                                 if (result.CoachChoices.ListCells.Count < 1)
                                 { entry.AddError("No cells in coachchoices in " + entry.ActionType + ", rolltype " + result.RollType + ", RequestType " + result.RequestType); }
                                 else

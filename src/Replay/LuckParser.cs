@@ -258,6 +258,8 @@ namespace BB2Replayer.Replay
                         break;
                     case EventType.AddInducementSkill:
                         break;
+                    case EventType.CoachChoice:
+                        break;
                     default:
                         logger.Error("TODO - Luck - Ignoring luck for event type " + eventEntry.Type.ToString() + " nr " + eventEntry.EventId.ToString());
                         break;
@@ -1100,7 +1102,7 @@ namespace BB2Replayer.Replay
                 {
                     noTurnover = false;
                 }
-                if (BlockDiceContains(dice, BlockDiceType.BD) && !attackerFallsOnBothDown)
+                if (BlockDiceContains(dice, BlockDiceType.BD) && attackerFallsOnBothDown)
                 {
                     noTurnover = false;
                 }

@@ -109,7 +109,7 @@ namespace BB2Replayer.Replay
         /// </summary>
         private const int newDriveCountDown = 3;
         private int newDriveCounter = 0;
-        private int turnFromFirstToSecond = 0;
+        private int turnFromFirstToSecond = int.MaxValue;
         public int EndTurn(int eventId, int playingTeam, int nextTurnType, int newDrive)
         {
             if (newDrive > 0)

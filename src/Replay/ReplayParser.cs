@@ -105,11 +105,11 @@ namespace BB2Replayer.Replay
                 {
                     // Holds the pool thread, sleeping in 2 second steps, until fewer than
                     // maxParsersBeingProcessed files are loading.
-                    while (ParsersBeingProcessed >= maxParsersBeingProcessed)
+                    while (Interlocked.Increment(ref parsersBeingProcessed) > maxParsersBeingProcessed)
                     {
+                        Interlocked.Decrement(ref parsersBeingProcessed);
                         Thread.Sleep(2000);
                     }
-                    Interlocked.Increment(ref parsersBeingProcessed);
                     LoadFile(file);
                     // Each parser logs into its own logger, which is merged in one piece so one
                     // file's lines stay together.
@@ -333,7 +333,7 @@ namespace BB2Replayer.Replay
         }
 
         /// <summary>
-        /// Runs outside the lock. The MatchParser constructor does the whole parse, and the file
+        /// Runs outside the lock, except to drop a missing file's entry. The MatchParser constructor does the whole parse, and the file
         /// takes the match id from the result.
         /// </summary>
         private XmlDocument ParseFile(FileEntry file)
@@ -342,7 +342,10 @@ namespace BB2Replayer.Replay
             if (!File.Exists(file.Path))
             {
                 string errMsg = "Could not find file " + file.Path;
-                (Application.Current as App).DatabaseManager.RemoveFileEntry(file.Md5);
+                lock (dbMutex)
+                {
+                    (Application.Current as App).DatabaseManager.RemoveFileEntry(file.Md5);
+                }
                 throw new FileNotFoundException(errMsg);
             }
             XmlDocument doc = XmlUtils.GetXmlDocFromFile(file.Path);

@@ -212,7 +212,7 @@ namespace BB2Replayer.Replay.EventEntries
                     AddLine("Kickoff by " + name + " at (" + OrderFrom + ") to cell (" + OrderTo + ")");
                     break;
                 case BoardActionType.KORecovery:
-                    AddLine(name + " tries to recover from KO: " + GetD6RollString(results[0]));
+                    AddLine(name + " tries to recover from KO: " + GetD6RollString(res));
                     break;
                 case BoardActionType.Leap:
                     AddLine(name + " attempts leap from (" + OrderFrom + ") to (" + OrderTo + "): " + GetD6RollString(res) + GetRerollString(res));
@@ -328,9 +328,8 @@ namespace BB2Replayer.Replay.EventEntries
                                     break;
                                 default:
                                     AddError(name + " something shadowing rolltype " + res.RollType.ToString() + ", requirement " + res.Requirement + ", resulttype " + res.ResultType + ", requesttype " + res.RequestType.ToString());
-                                    // The ?. only guards a null ListCells. An empty list still
-                                    // throws on [0].
-                                    AddError(" playerFrom " + namefrom + ", playerTo " + nameto + ", coach choice cell " + res.CoachChoices.ListCells?[0]);
+                                    // A null or empty ListCells leaves the cell blank.
+                                    AddError(" playerFrom " + namefrom + ", playerTo " + nameto + ", coach choice cell " + res.CoachChoices.ListCells?.FirstOrDefault());
                                     break;
                             }
                             break;

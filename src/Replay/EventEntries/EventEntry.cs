@@ -14,7 +14,7 @@ namespace BB2Replayer.Replay.EventEntries {
             var st = new System.Text.StringBuilder();
             st.Append("Pitch invasion roll for " + PlayerParser.Player.Name + " 6+: [" + Die.ToString() + "], ");
             if (Die >= 6) { st.Append("Success!"); } else { st.Append("Failure!"); }
-            st.Append(" " + PlayerParser.Player.Name + " is stunned.");
+            if (Stunned > 0) { st.Append(" " + PlayerParser.Player.Name + " is stunned."); }
             return st.ToString();
         }
         public int Die { get; set; }
