@@ -78,6 +78,13 @@ namespace BB2Replayer.Tests
         }
 
         [Fact]
+        public void PlayerType_ACodeFromAReplayNamesOneStar()
+        {
+            Assert.Equal("Morg 'n' Thorg", ((PlayerType)53).GetDescription());
+            Assert.Equal("Ripper", ((PlayerType)41).GetDescription());
+        }
+
+        [Fact]
         public void FileList_ReadsItsLines()
         {
             string dir = Path.Combine(Path.GetTempPath(), "bb2r-filelist-" + Guid.NewGuid().ToString("N"));

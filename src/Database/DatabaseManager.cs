@@ -300,10 +300,10 @@ namespace BB2Replayer.Database
                 };
                 string json = JsonConvert.SerializeObject(newResult, Formatting.Indented);
                 var replayRelPath = GetReplayRelPath(leagueId, competitionId, roundId);
-                // The file goes into DataDir/League{l}/Competition{c}/Round{r}. File.WriteAllText
-                // does not create that directory, so a missing one throws and ends in the catch
-                // below.
+                // The file goes into DataDir/League{l}/Competition{c}/Round{r}, which is created
+                // when missing.
                 string newResultPath = settings.Current.DataDir + "/" + replayRelPath + "/" + newResult.MatchId + AdminResult.AdminResultExtension;
+                Directory.CreateDirectory(settings.Current.DataDir + "/" + replayRelPath);
                 File.WriteAllText(newResultPath, json);
                 // ImportFile stores only .bbrz files in database.Files. The admin result entry it
                 // returns is passed to the parser without being kept there.
@@ -503,7 +503,7 @@ namespace BB2Replayer.Database
 
                 // Other file types get a FileEntry returned for the caller but are not stored in
                 // database.Files.
-                if (Path.GetExtension(path) == ".bbrz")
+                if (Path.GetExtension(path).ToLower() == ".bbrz")
                 {
                     if (String.IsNullOrWhiteSpace(md5) || String.IsNullOrWhiteSpace(newFileEntry.Md5))
                     {
@@ -527,7 +527,7 @@ namespace BB2Replayer.Database
         {
             App app = Application.Current as App;
             bool screwedUp = false;
-            List<FileEntry> files = allFiles.Where(f => Path.GetExtension(f.Path) == extension).ToList();
+            List<FileEntry> files = allFiles.Where(f => Path.GetExtension(f.Path).ToLower() == extension).ToList();
             if (files.Count > 0)
             {
                 int increment = 0;
@@ -1026,7 +1026,7 @@ namespace BB2Replayer.Database
                     fileEntry.Md5 = key;
                 }
 
-                String ext = Path.GetExtension(fileEntry.Path);
+                String ext = Path.GetExtension(fileEntry.Path).ToLower();
                 if (ext != ".bbrz" && ext != AdminResult.AdminResultExtension)
                 {
                     logger.Error("File in database with invalid extension, this should never have happened. Removing: ");

@@ -53,7 +53,7 @@ namespace BB2Replayer.Database {
                   }
                 default:
                   // Any unknown setting rejects the whole line rather than ignoring that setting.
-                  throw new Exception("Unrecognized setting: " + StringUtils.GetSettingName(inLine, ref offset));
+                  throw new Exception("Unrecognized setting: " + name);
               }
             }
             if (fileListEntry.Path.Length > 0 && !string.IsNullOrWhiteSpace(fileListEntry.Md5)) {

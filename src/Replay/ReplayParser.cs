@@ -145,7 +145,7 @@ namespace BB2Replayer.Replay
         private static Mutex dbMutex = new Mutex();
 
         /// <summary>
-        /// The extension match is case-sensitive. Replay XML is parsed outside the lock so several
+        /// The extension match ignores case. Replay XML is parsed outside the lock so several
         /// replays can parse in parallel, and only the store update is serialised. Every exception
         /// is caught and logged here, so none escapes onto a pool thread.
         /// </summary>
@@ -153,7 +153,7 @@ namespace BB2Replayer.Replay
         {
             try
             {
-                string extension = Path.GetExtension(file.FileName);
+                string extension = Path.GetExtension(file.FileName).ToLower();
                 if ((extension == ".bbrz") || (extension == ".xml"))
                 {
                     benchmark = new Benchmarker("ReplayParser: " + file.MatchId, true);

@@ -361,7 +361,9 @@ namespace BB2Replayer.Database.Reports
             match.MatchReport.Md5 = FileUtils.GetMd5SumStringOfString(match.MatchReport.Text);
             match.MatchReport.Type = ReportType.Match;
             match.MatchReport.Id = match.Id;
-            logger.Log("Created match report: " + home.Name + " vs " + away.Name + ", " + match.GetLeague().Name + ", " + match.GetCompetition().Name + ", round " + match.RoundId.ToString(), LogEntryType.Normal);
+            League league = match.GetLeague();
+            Competition competition = league != null && league.Competitions.ContainsKey(match.CompetitionId) ? match.GetCompetition() : null;
+            logger.Log("Created match report: " + home.Name + " vs " + away.Name + ", " + league?.Name + ", " + competition?.Name + ", round " + match.RoundId.ToString(), LogEntryType.Normal);
             database.Reports[match.MatchReport.GetReportKey()] = match.MatchReport;
         }
         #endregion

@@ -161,9 +161,10 @@ namespace BB2Replayer.Database.Types
         [Label("Star Player")]
         [Description("Horkon Heartripper")]
         HorkonHeartripper = 52,
+        // Another name for Ripper, so that code 53 reads as Morg 'n' Thorg alone.
         [Label("Star Player")]
         [Description("Ripper")]
-        Ripper2 = 53,
+        Ripper2 = Ripper,
         [Label("Star Player")]
         [Description("Morg 'n' Thorg")]
         MorgNThorg = 53,
