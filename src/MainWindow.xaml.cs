@@ -350,14 +350,21 @@ namespace BB2Replayer
             if (System.Windows.Forms.DialogResult.OK == openFile.ShowDialog())
             {
                 Logger.SetStatusBusy("Converting " + openFile.FileName + "...");
-                // Unlike Open, this path has no try/catch.
-                var doc = XmlUtils.GetXmlDocFromFile(openFile.FileName);
-                var saveFile = new System.Windows.Forms.SaveFileDialog();
-                saveFile.Title = "Please choose a file to write formatted XML output to";
-                saveFile.FileName = "output.xml";
-                if (System.Windows.Forms.DialogResult.OK == saveFile.ShowDialog())
+                try
                 {
-                    XmlUtils.ExportXmlDoc(doc, saveFile.FileName);
+                    var doc = XmlUtils.GetXmlDocFromFile(openFile.FileName);
+                    var saveFile = new System.Windows.Forms.SaveFileDialog();
+                    saveFile.Title = "Please choose a file to write formatted XML output to";
+                    saveFile.FileName = "output.xml";
+                    if (System.Windows.Forms.DialogResult.OK == saveFile.ShowDialog())
+                    {
+                        XmlUtils.ExportXmlDoc(doc, saveFile.FileName);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log("Failed to convert match: " + ex.Message);
+                    FileUtils.SaveExceptionLog(Logger, ex, Logger.GetEntriesStringDump());
                 }
             }
             Logger.SetStatusReady();

@@ -170,16 +170,15 @@ namespace BB2Replayer.UI {
         string TimeStampMs() { return DateTime.Now.ToString("HH:mm:ss.fff"); }
 
         public void Log(string text, LogEntryType type = LogEntryType.Normal, string fontWeight = "Normal", ThemeColour fontColor = ThemeColour.Foreground) {
-            // The index counts both shown and queued entries.
-            LogEntry entry = new LogEntry(Entries.Count + entryQueue.Count) {
-                Timestamp = TimeStampMs(),
-                Text = text,
-                FontWeight = fontWeight,
-                ThemeCol = fontColor,
-                Type = type
-            };
-
             lock (queueLock) {
+                // The index counts both shown and queued entries.
+                LogEntry entry = new LogEntry(Entries.Count + entryQueue.Count) {
+                    Timestamp = TimeStampMs(),
+                    Text = text,
+                    FontWeight = fontWeight,
+                    ThemeCol = fontColor,
+                    Type = type
+                };
                 entryQueue.Add(entry);
             }
         }

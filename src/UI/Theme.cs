@@ -127,8 +127,8 @@ namespace BB2Replayer.UI
             get { return this.colors; }
             set 
             { 
-                OnPropertyChanged("Colors");
                 this.colors = value; 
+                OnPropertyChanged("Colors");
             }
         }
 
@@ -163,7 +163,7 @@ namespace BB2Replayer.UI
             {
                 return false;
             }
-            if(this.Name != other.Name)
+            if(this.Name != other.Name || this.Colors.Count != other.Colors.Count)
             {
                 return false;
             }
@@ -171,7 +171,7 @@ namespace BB2Replayer.UI
             {
                 // Colour values compare case-insensitively, so "#FF8CFF7F" equals "#ff8cff7f".
                 // Name comparison stays case-sensitive.
-                if (!this.Colors[kvp.Key].Equals(kvp.Value, StringComparison.InvariantCultureIgnoreCase))
+                if (!this.Colors.TryGetValue(kvp.Key, out string colour) || !colour.Equals(kvp.Value, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return false;
                 }

@@ -18,8 +18,7 @@ namespace BB2Replayer.Utils
     }
 
     /// <summary>
-    /// Setting the same type again does nothing. The check looks through Nullable&lt;T&gt;, but the
-    /// type is stored as given.
+    /// Setting the same type again does nothing. A Nullable&lt;T&gt; is stored as its enum type T.
     /// </summary>
     public Type EnumType
     {
@@ -34,7 +33,7 @@ namespace BB2Replayer.Utils
         if (enumType.IsEnum == false)
           throw new ArgumentException("Type must be an Enum.");
 
-        _enumType = value;
+        _enumType = enumType;
       }
     }
 

@@ -63,11 +63,11 @@ namespace BB2Replayer.Utils
 
     public override bool Equals(object obj)
     {
-      return base.Equals(obj);
+      return this == (obj as Vec2i);
     }
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return X * 31 + Y;
     }
 
     public override string ToString()

@@ -53,11 +53,11 @@ namespace BB2Replayer.Utils
 
     /// <summary>
     /// Gives the path from folder to the directory holding filepath; the file name is dropped. For
-    /// example, C:\a\b\c\f.rep with folder C:\a gives "b\c".
+    /// example, C:\a\b\c\f.rep with folder C:\a gives "b\c", and C:\a\f.rep gives "".
     /// </summary>
     public static string GetRelativePath(string filepath, string folder)
     {
-      Uri pathUri = new Uri(Path.GetDirectoryName(filepath));
+      Uri pathUri = new Uri(Path.GetDirectoryName(filepath) + Path.DirectorySeparatorChar);
       // Folders must end in a slash
       if (!folder.EndsWith(Path.DirectorySeparatorChar.ToString()))
       {
@@ -67,7 +67,7 @@ namespace BB2Replayer.Utils
       }
       Uri folderUri = new Uri(folder);
       // Uri escapes spaces as %20, so they are unescaped back.
-      return Uri.UnescapeDataString(folderUri.MakeRelativeUri(pathUri).ToString().Replace('/', Path.DirectorySeparatorChar));
+      return Uri.UnescapeDataString(folderUri.MakeRelativeUri(pathUri).ToString().Replace('/', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar);
     }
 
 

@@ -87,8 +87,13 @@ namespace BB2Replayer.Windows
                 return;
             }
 
-            // Requires a round with the selected Id. First throws if there is none.
-            Round round = _rounds.First(r => r.Id == ViewModel.Round);
+            // Requires a round with the selected Id, which a competition without rounds lacks.
+            Round round = _rounds.FirstOrDefault(r => r.Id == ViewModel.Round);
+            if (round == null)
+            {
+                UiUtils.ErrorMessage(_logger, "Competition " + ViewModel.Competition + " has no round " + ViewModel.Round + "!");
+                return;
+            }
 
             var matches = round.GetMatches();
 

@@ -32,6 +32,8 @@ namespace BB2Replayer.Windows
         /// </summary>
         private uint playBackCalls;
         private uint playBackCompletions;
+        /// <summary>Set by Play and FF, cleared by Stop, navigation and closing.</summary>
+        private bool playing;
         private int _playbackSpeedIndex;
         private int PlaybackSpeedIndex
         {
@@ -66,6 +68,7 @@ namespace BB2Replayer.Windows
             // With AutoReset off, each tick fires once. The handler restarts the timer only after
             // a step has been applied, so steps never overlap.
             playbackTimer.AutoReset = false;
+            Closed += (sender, e) => playbackTimer.Enabled = playing = false;
         }
 
         /// <summary>
@@ -403,7 +406,8 @@ namespace BB2Replayer.Windows
                         {
                             // Items.Count counts only events that pass the filter, so playback
                             // steps through visible events and disables the timer at the last one.
-                            if (EventLogListView.SelectedIndex < EventLogListView.Items.Count - 1)
+                            // A step that Stop or a navigation button overtook moves nothing.
+                            if (playing && EventLogListView.SelectedIndex < EventLogListView.Items.Count - 1)
                             {
                                 EventLogListView.SelectedIndex++;
                                 playbackTimer.Start();
@@ -470,7 +474,7 @@ namespace BB2Replayer.Windows
         private void Button_PrevEvent(object sender, RoutedEventArgs e)
         {
             // Manual navigation stops playback.
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             if (EventLogListView.SelectedIndex > 0)
             {
                 EventLogListView.SelectedIndex--;
@@ -479,7 +483,7 @@ namespace BB2Replayer.Windows
 
         private void Button_NextEvent(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             if (EventLogListView.SelectedIndex < EventLogListView.Items.Count - 1)
             {
                 EventLogListView.SelectedIndex++;
@@ -488,19 +492,19 @@ namespace BB2Replayer.Windows
 
         private void Button_PrevTurn(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
-            EventLogListView.SelectedIndex = ViewModel.GetPrevTurnEvent();
+            playbackTimer.Enabled = playing = false;
+            SetNearestLuckEventIndex(ViewModel.GetPrevTurnEvent());
         }
 
         private void Button_NextTurn(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
-            EventLogListView.SelectedIndex = ViewModel.GetNextTurnEvent();
+            playbackTimer.Enabled = playing = false;
+            SetNearestLuckEventIndex(ViewModel.GetNextTurnEvent());
         }
 
         private void EventIdBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             var box = sender as TextBox;
             int toIndex = 0;
             try
@@ -516,11 +520,11 @@ namespace BB2Replayer.Windows
             if (toIndex != ViewModel.Properties.LuckEventId)
             {
                 if (toIndex < 0) toIndex = 0;
-                // Clamps to list positions. Example: 500 with 120 rows becomes 119. With an empty
-                // list the bound is -1, which clears the selection.
-                if (toIndex > EventLogListView.Items.Count - 1) toIndex = EventLogListView.Items.Count - 1;
-                EventLogListView.SelectedIndex = toIndex;
-                box.Text = toIndex.ToString();
+                // Clamps to the event ids. Example: 500 with 120 events becomes 119. The visible
+                // event nearest that id is selected, since toggles may hide some.
+                if (toIndex > ViewModel.Parser.MatchParser.EventLog.LuckEvents.Count - 1) toIndex = ViewModel.Parser.MatchParser.EventLog.LuckEvents.Count - 1;
+                SetNearestLuckEventIndex(toIndex);
+                box.Text = ViewModel.Properties.LuckEventId.ToString();
             }
         }
 
@@ -538,12 +542,12 @@ namespace BB2Replayer.Windows
             // Play always restarts at the slowest speed.
             PlaybackSpeedIndex = 0;
             playbackTimer.Interval = playbackSpeeds[PlaybackSpeedIndex];
-            playbackTimer.Enabled = true;
+            playbackTimer.Enabled = playing = true;
         }
 
         private void ButtonStop_Click(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             // Stop keeps the speed index, so FF continues from it.
             playbackTimer.Interval = playbackSpeeds[PlaybackSpeedIndex];
         }
@@ -557,7 +561,7 @@ namespace BB2Replayer.Windows
                 PlaybackSpeedIndex = playbackSpeeds.Length - 1;
             }
             playbackTimer.Interval = playbackSpeeds[PlaybackSpeedIndex];
-            playbackTimer.Enabled = true;
+            playbackTimer.Enabled = playing = true;
         }
 
         private void Window_KeyDown(object sender, KeyEventArgs e)

@@ -490,15 +490,23 @@ namespace BB2Replayer.Windows
             if (dlgOpen.ShowDialog() == true)
             {
                 Logger.SetStatusBusy("Converting " + dlgOpen.FileName + "...", true, true);
-                XmlDocument xmldoc = XmlUtils.GetXmlDocFromFile(dlgOpen.FileName);
-                SaveFileDialog dlgSave = new SaveFileDialog()
+                try
                 {
-                    Title = "Please choose a file to write formatted XML output to",
-                    FileName = Path.GetFileNameWithoutExtension(dlgOpen.FileName) + ".xml"
-                };
-                if (dlgSave.ShowDialog() == true)
+                    XmlDocument xmldoc = XmlUtils.GetXmlDocFromFile(dlgOpen.FileName);
+                    SaveFileDialog dlgSave = new SaveFileDialog()
+                    {
+                        Title = "Please choose a file to write formatted XML output to",
+                        FileName = Path.GetFileNameWithoutExtension(dlgOpen.FileName) + ".xml"
+                    };
+                    if (dlgSave.ShowDialog() == true)
+                    {
+                        XmlUtils.ExportXmlDoc(xmldoc, dlgSave.FileName);
+                    }
+                }
+                catch (Exception ex)
                 {
-                    XmlUtils.ExportXmlDoc(xmldoc, dlgSave.FileName);
+                    Logger.Log("Failed to convert match: " + ex.Message, LogEntryType.Normal);
+                    FileUtils.SaveExceptionLog(Logger, ex, Logger.GetEntriesStringDump());
                 }
             }
             Logger.SetStatusReady("");
@@ -882,7 +890,8 @@ namespace BB2Replayer.Windows
                     UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag as string);
                     break;
             }
-            if (reportType != ReportType.Unknown)
+            // A standing without a team instance has no team report to show.
+            if (reportType != ReportType.Unknown && standing.TeamInstance != null)
             {
                 var urlWindow = UiUtils.ActivateWindow<GetReportUrlWindow>() as GetReportUrlWindow;
                 // The team report is keyed by the team's LobbyId, not by the standing row.

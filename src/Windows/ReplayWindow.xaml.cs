@@ -34,6 +34,8 @@ namespace BB2Replayer.Windows
         /// </summary>
         uint playBackCalls = 0;
         uint playBackCompletions = 0;
+        /// <summary>Set by Play and FF, cleared by Stop, navigation and closing.</summary>
+        bool playing = false;
 
         /// <summary>
         /// Playback intervals in milliseconds, from slowest to fastest. The label shows index + 1,
@@ -77,6 +79,7 @@ namespace BB2Replayer.Windows
             // Playback stays off until Play or FF is pressed.
             playbackTimer.Enabled = false;
             playbackTimer.AutoReset = false;
+            Closed += (sender, e) => playbackTimer.Enabled = playing = false;
         }
 
         private void PopulateGlobalInfoControls()
@@ -136,7 +139,8 @@ namespace BB2Replayer.Windows
             // thread.
             Dispatcher.Invoke(delegate
             {
-                if (EventLogListView.SelectedIndex < EventLogListView.Items.Count - 1)
+                // A step that Stop or a navigation button overtook moves nothing.
+                if (playing && EventLogListView.SelectedIndex < EventLogListView.Items.Count - 1)
                 {
                     EventLogListView.SelectedIndex++;
                     playbackTimer.Start();
@@ -289,7 +293,7 @@ namespace BB2Replayer.Windows
         {
             // Any manual navigation stops playback, so the timer cannot move past the user's
             // choice.
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             if (EventLogListView.SelectedIndex > 0)
             {
                 EventLogListView.SelectedIndex--;
@@ -298,7 +302,7 @@ namespace BB2Replayer.Windows
 
         private void Button_NextEvent(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             if (EventLogListView.SelectedIndex < EventLogListView.Items.Count - 1)
             {
                 EventLogListView.SelectedIndex++;
@@ -307,13 +311,13 @@ namespace BB2Replayer.Windows
 
         private void Button_PrevTurn(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             EventLogListView.SelectedIndex = ViewModel.GetPrevTurnEvent();
         }
 
         private void Button_NextTurn(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             EventLogListView.SelectedIndex = ViewModel.GetNextTurnEvent();
         }
 
@@ -323,7 +327,7 @@ namespace BB2Replayer.Windows
         /// </summary>
         private void EventIdBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             TextBox box = sender as TextBox;
             int id = 0;
             try
@@ -358,12 +362,12 @@ namespace BB2Replayer.Windows
             // Play always restarts at the slowest speed.
             PlaybackSpeedIndex = 0;
             playbackTimer.Interval = playbackSpeeds[PlaybackSpeedIndex];
-            playbackTimer.Enabled = true;
+            playbackTimer.Enabled = playing = true;
         }
 
         private void ButtonStop_Click(object sender, RoutedEventArgs e)
         {
-            playbackTimer.Enabled = false;
+            playbackTimer.Enabled = playing = false;
             // Stop keeps the chosen speed index, so FF continues from it.
             playbackTimer.Interval = playbackSpeeds[PlaybackSpeedIndex];
         }
@@ -378,7 +382,7 @@ namespace BB2Replayer.Windows
                 PlaybackSpeedIndex = playbackSpeeds.Length - 1;
             }
             playbackTimer.Interval = playbackSpeeds[PlaybackSpeedIndex];
-            playbackTimer.Enabled = true;
+            playbackTimer.Enabled = playing = true;
         }
 
         private void Window_KeyDown(object sender, KeyEventArgs e)
