@@ -474,7 +474,6 @@ namespace BB2Replayer.Replay
             {
                 entry.IndexChosen = int.Parse(child["IndexChosen"].InnerText);
             }
-            events.Add(entry);
         }
         /// <summary> This has all relevant end of turn details: playing team, new drive, turnover, and touchdown scorer.
         /// End of turn event also determines what turn (1-16) that begins. </summary>

@@ -258,8 +258,6 @@ namespace BB2Replayer.Replay
                         break;
                     case EventType.AddInducementSkill:
                         break;
-                    case EventType.CoachChoice:
-                        break;
                     default:
                         logger.Error("TODO - Luck - Ignoring luck for event type " + eventEntry.Type.ToString() + " nr " + eventEntry.EventId.ToString());
                         break;
