@@ -303,7 +303,7 @@ namespace BB2Replayer.Database
                 // The file goes into DataDir/League{l}/Competition{c}/Round{r}, which is created
                 // when missing.
                 string newResultPath = settings.Current.DataDir + "/" + replayRelPath + "/" + newResult.MatchId + AdminResult.AdminResultExtension;
-                Directory.CreateDirectory(settings.Current.DataDir + "/" + replayRelPath);
+                Directory.CreateDirectory(Path.GetDirectoryName(newResultPath));
                 File.WriteAllText(newResultPath, json);
                 // ImportFile stores only .bbrz files in database.Files. The admin result entry it
                 // returns is passed to the parser without being kept there.

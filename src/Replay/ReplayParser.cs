@@ -333,8 +333,8 @@ namespace BB2Replayer.Replay
         }
 
         /// <summary>
-        /// Runs outside the lock, except to drop a missing file's entry. The MatchParser constructor does the whole parse, and the file
-        /// takes the match id from the result.
+        /// Runs outside the lock, except to drop a missing file's entry. The MatchParser
+        /// constructor does the whole parse, and the file takes the match id from the result.
         /// </summary>
         private XmlDocument ParseFile(FileEntry file)
         {
