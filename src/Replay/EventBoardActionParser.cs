@@ -48,7 +48,7 @@ namespace BB2Replayer.Replay
 
             // Set only by the KnockDown handling when an armour or injury result carries no dice;
             // it keeps this entry out of the events list.
-            bool couldAddStillPlease = false;
+            bool dropEntry = false;
             
             // Parse XML
             {
@@ -131,36 +131,36 @@ namespace BB2Replayer.Replay
 
                         if (result["ListModifiers"] != null)
                         {
-                            foreach (XmlNode list in result["ListModifiers"].ChildNodes)
+                            foreach (XmlNode modifierNode in result["ListModifiers"].ChildNodes)
                             {
-                                DiceModifier d = new DiceModifier();
+                                DiceModifier modifier = new DiceModifier();
 
-                                if (list["Cell"] != null)
+                                if (modifierNode["Cell"] != null)
                                 {
-                                    if (list["Cell"]["x"] != null)
-                                    { d.Cell.X = int.Parse(list["Cell"]["x"].InnerText); }
+                                    if (modifierNode["Cell"]["x"] != null)
+                                    { modifier.Cell.X = int.Parse(modifierNode["Cell"]["x"].InnerText); }
 
-                                    if (list["Cell"]["y"] != null)
-                                    { d.Cell.Y = int.Parse(list["Cell"]["y"].InnerText); }
+                                    if (modifierNode["Cell"]["y"] != null)
+                                    { modifier.Cell.Y = int.Parse(modifierNode["Cell"]["y"].InnerText); }
                                 }
 
-                                if (list["Skill"] != null)
-                                { d.Skill = int.Parse(list["Skill"].InnerText); }
+                                if (modifierNode["Skill"] != null)
+                                { modifier.Skill = int.Parse(modifierNode["Skill"].InnerText); }
 
-                                if (list["Value"] != null)
-                                { d.Value = int.Parse(list["Value"].InnerText); }
+                                if (modifierNode["Value"] != null)
+                                { modifier.Value = int.Parse(modifierNode["Value"].InnerText); }
 
-                                if (list["Type"] != null)
+                                if (modifierNode["Type"] != null)
                                 {
-                                    int value = int.Parse(list["Type"].InnerText);
-                                    d.Type = (DiceModifierType)value;
+                                    int value = int.Parse(modifierNode["Type"].InnerText);
+                                    modifier.Type = (DiceModifierType)value;
                                     if (!Enum.IsDefined(typeof(DiceModifierType), value))
                                     { entry.AddError("Unknown Dice Modifier Type: " + value); }
                                 }
 
                                 // Modifiers are kept in XML order, and fields missing from the XML
                                 // keep their defaults.
-                                r.ListModifiers.Add(d);
+                                r.ListModifiers.Add(modifier);
                             }
                         }
 
@@ -183,14 +183,14 @@ namespace BB2Replayer.Replay
                             {
                                 // Enumerating the node itself walks its child nodes, one skill per
                                 // child.
-                                foreach (XmlNode listSn in choice["ListSkills"])
+                                foreach (XmlNode skillNode in choice["ListSkills"])
                                 {
                                     SkillInfo newSkill = new SkillInfo();
-                                    if (listSn["SkillId"] != null)
-                                    { newSkill.SkillId = (Database.Types.SkillType)int.Parse(listSn["SkillId"].InnerText); }
+                                    if (skillNode["SkillId"] != null)
+                                    { newSkill.SkillId = (Database.Types.SkillType)int.Parse(skillNode["SkillId"].InnerText); }
 
-                                    if (listSn["PlayerId"] != null)
-                                    { newSkill.PlayerId = int.Parse(listSn["PlayerId"].InnerText); }
+                                    if (skillNode["PlayerId"] != null)
+                                    { newSkill.PlayerId = int.Parse(skillNode["PlayerId"].InnerText); }
 
                                     r.CoachChoices.ListSkills.Add(newSkill);
                                 }
@@ -198,16 +198,16 @@ namespace BB2Replayer.Replay
 
                             if (choice["ListCells"] != null)
                             {
-                                foreach (XmlNode celllist in choice["ListCells"].ChildNodes)
+                                foreach (XmlNode cellNode in choice["ListCells"].ChildNodes)
                                 {
                                     // A coordinate missing from the XML stays 0.
                                     Vec2i cell = new Vec2i(0, 0);
 
-                                    if (celllist["x"] != null)
-                                    { cell.X = int.Parse(celllist["x"].InnerText); }
+                                    if (cellNode["x"] != null)
+                                    { cell.X = int.Parse(cellNode["x"].InnerText); }
 
-                                    if (celllist["y"] != null)
-                                    { cell.Y = int.Parse(celllist["y"].InnerText); }
+                                    if (cellNode["y"] != null)
+                                    { cell.Y = int.Parse(cellNode["y"].InnerText); }
 
                                     r.CoachChoices.ListCells.Add(cell);
                                 }
@@ -432,10 +432,10 @@ namespace BB2Replayer.Replay
                                 {
                                     if (events[i].Type == EventType.BoardAction)
                                     {
-                                        EventBoardAction BA = events[i] as EventBoardAction;
-                                        if (BA.ActionType == BoardActionType.ActivatePlayer)
+                                        EventBoardAction boardAction = events[i] as EventBoardAction;
+                                        if (boardAction.ActionType == BoardActionType.ActivatePlayer)
                                         {
-                                            BA.DeclaringBlitz = true;
+                                            boardAction.DeclaringBlitz = true;
                                             break;
                                         }
                                     }
@@ -445,7 +445,7 @@ namespace BB2Replayer.Replay
                             // Only a follow-up result with RequestType and ResultType both 0 moves
                             // the attacker, to the first offered cell, and the ball too if the
                             // attacker holds it.
-                            if (result.RollType == RollType.FollowUp && result.RequestType == 0 && result.ResultType == 0)
+                            if (result.RollType == RollType.FollowUp && result.RequestType == ResultRequestType.Outcome && result.ResultType == 0)
                             {
                                 Vec2i followable = result.CoachChoices.ListCells.FirstOrDefault();
                                 if (result.CoachChoices.ListCells.Count < 1)
@@ -465,7 +465,7 @@ namespace BB2Replayer.Replay
                             // push in the chain is applied in order. For example, B is pushed from
                             // (5,5) onto C at (6,5), then C is pushed to an empty (7,5): B ends at
                             // (6,5) and C at (7,5).
-                            if (result.RollType == RollType.PushBack && result.RequestType == 0)
+                            if (result.RollType == RollType.PushBack && result.RequestType == ResultRequestType.Outcome)
                             {
                                 Vec2i pushable = result.CoachChoices.ListCells.FirstOrDefault();
                                 if (result.CoachChoices.ListCells.Count < 1)
@@ -645,7 +645,7 @@ namespace BB2Replayer.Replay
                                     {
                                         // BB2-29 may have removed the damage roll, so let EventInjuryBE.ApplyInjury() 
                                         // fix the information and remove this entry
-                                        couldAddStillPlease = true;
+                                        dropEntry = true;
                                         break;
                                     }
                                 }
@@ -774,7 +774,7 @@ namespace BB2Replayer.Replay
 
             // Appending last keeps events.Count equal to this entry's index during all the
             // handling above.
-            if (!couldAddStillPlease)
+            if (!dropEntry)
             { events.Add(entry); }
         }
 

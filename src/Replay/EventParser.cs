@@ -172,18 +172,18 @@ namespace BB2Replayer.Replay
             }
             // Text is built only after every step has been read, and one event's failure is logged
             // without stopping the rest.
-            foreach (var lastEvent in events)
+            foreach (var entry in events)
             {
                 try
                 {
-                    lastEvent.UpdateText();
+                    entry.UpdateText();
                 }
                 catch (Exception e)
                 {
-                    logger.Error("Failed event UpdateText for event " + e_id.ToString() + " type " + lastEvent.Type.ToString() + ": " + e.Message);
-                    if (lastEvent.Type == EventType.BoardAction)
+                    logger.Error("Failed event UpdateText for event " + e_id.ToString() + " type " + entry.Type.ToString() + ": " + e.Message);
+                    if (entry.Type == EventType.BoardAction)
                     {
-                        var boardAction = lastEvent as EventBoardAction;
+                        var boardAction = entry as EventBoardAction;
                         logger.Error("  ActionType " + boardAction.ActionType.ToString() + ", Text '" + boardAction.Text + "', Description '" + boardAction.Description + "'");
                         foreach (BoardActionResult result in boardAction.results)
                         {

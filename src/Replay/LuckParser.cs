@@ -289,73 +289,73 @@ namespace BB2Replayer.Replay
                 return;
             }
 
-            foreach (BoardActionResult eventEntry in eventBoardAction.results)
+            foreach (BoardActionResult res in eventBoardAction.results)
             {
                 switch (eventBoardAction.ActionType)
                 {
                     case BoardActionType.HypnoticGaze:
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                        NewD6LuckEventResult(LuckType.Misc, res);
                         break;
                     case BoardActionType.BombAdjacentHit:
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                        NewD6LuckEventResult(LuckType.Misc, res);
                         break;
                     case BoardActionType.KORecovery:
                         // KORecovery, like Bribe, credits the team of the action's player instead
                         // of ConcernedTeam.
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry, false, true);
+                        NewD6LuckEventResult(LuckType.Misc, res, false, true);
                         break;
                     case BoardActionType.NegaTrait:
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                        NewD6LuckEventResult(LuckType.Misc, res);
                         break;
                     case BoardActionType.FireballHit:
                         // FireballHit is scored for the team opposite ConcernedTeam.
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry, true);
+                        NewD6LuckEventResult(LuckType.Misc, res, true);
                         break;
                     case BoardActionType.LightningBolt:
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                        NewD6LuckEventResult(LuckType.Misc, res);
                         break;
                     case BoardActionType.AlwaysHungrySquirmFree:
-                        NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                        NewD6LuckEventResult(LuckType.Misc, res);
                         break;
                     case BoardActionType.PickUpBall:
-                        NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                        NewD6LuckEventResult(LuckType.Ball, res);
                         break;
                     case BoardActionType.Catch:
-                        NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                        NewD6LuckEventResult(LuckType.Ball, res);
                         break;
                     case BoardActionType.BombCatch:
-                        NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                        NewD6LuckEventResult(LuckType.Ball, res);
                         break;
                     case BoardActionType.RightStuffLanding:
-                        NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                        NewD6LuckEventResult(LuckType.Ball, res);
                         break;
                     case BoardActionType.SwelteringHeat:
-                        NewD6LuckEventResult(LuckType.KickOff, eventEntry);
+                        NewD6LuckEventResult(LuckType.KickOff, res);
                         break;
                     case BoardActionType.DodgeFromDivingTackle:
-                        NewD6LuckEventResult(LuckType.Move, eventEntry);
+                        NewD6LuckEventResult(LuckType.Move, res);
                         break;
                     case BoardActionType.Leap:
-                        NewD6LuckEventResult(LuckType.Move, eventEntry);
+                        NewD6LuckEventResult(LuckType.Move, res);
                         break;
                     case BoardActionType.PassBlock:
-                        NewD6LuckEventResult(LuckType.Move, eventEntry);
+                        NewD6LuckEventResult(LuckType.Move, res);
                         break;
                     case BoardActionType.Shadowing:
-                        NewD6LuckEventResult(LuckType.Move, eventEntry);
+                        NewD6LuckEventResult(LuckType.Move, res);
                         break;
                     case BoardActionType.HandOff:
                         // Sometimes neither player succeeds, so reqmt is 0 even tho both coaches get to react to it.
-                        if (eventEntry.Requirement > 0)
+                        if (res.Requirement > 0)
                         {
-                            if (eventEntry.RollType == RollType.Animosity)
+                            if (res.RollType == RollType.Animosity)
                             {
                                 // Animosity counts as a misc fuck
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                             }
                             else
                             {
-                                logger.Error("Luck - Unexpected " + eventEntry.Parent.ActionType.ToString() + " RollType " + eventEntry.RollType.ToString() + " nr " + eventEntry.Parent.EventId.ToString());
+                                logger.Error("Luck - Unexpected " + res.Parent.ActionType.ToString() + " RollType " + res.RollType.ToString() + " nr " + res.Parent.EventId.ToString());
                             }
                         }
                         break;
@@ -363,22 +363,22 @@ namespace BB2Replayer.Replay
                         // Sort these out first, because I don't know how to distinguish them from Always Hungry...
                         // Move actions, if they can be modified, have CoachChoices with CheckReroll and WithSkill, but they also have a request REROLLINJURY if Loner or Regeneration
                         // We can't be sure that comes first, but we can look in list modifiers
-                        if (eventEntry.RollType == RollType.DivingTackleUsed)
+                        if (res.RollType == RollType.DivingTackleUsed)
                         {
                             break;
                         }
-                        NewD6LuckEventResult(LuckType.Move, eventEntry);
+                        NewD6LuckEventResult(LuckType.Move, res);
                         break;
 
                     case BoardActionType.HalflingMasterChef:
                         // Every listed die makes its own event. Each is a fixed 4+ on 1D6 scoring
                         // +0.5 or -0.5 for ConcernedTeam.
-                        foreach (int dice in eventEntry.CoachChoices.ListDices)
+                        foreach (int dice in res.CoachChoices.ListDices)
                         {
-                            LuckEvent luck = NewLuckEvent(eventEntry.Parent, LuckType.KickOff);
-                            int team = eventEntry.CoachChoices.ConcernedTeam;
+                            LuckEvent luck = NewLuckEvent(res.Parent, LuckType.KickOff);
+                            int team = res.CoachChoices.ConcernedTeam;
 
-                            luck.Text += " - " + eventEntry.RollType.GetLabel() + " - [" + dice.ToString() + "]";
+                            luck.Text += " - " + res.RollType.GetLabel() + " - [" + dice.ToString() + "]";
                             luck.Description = string.Format("{0}+ on {1}D6 ({2:0.0}%): ", 4, 1, 50d);
 
                             if (dice >= 4)
@@ -391,7 +391,7 @@ namespace BB2Replayer.Replay
                                 luck.Modifiers[team] = -0.5;
                                 luck.Description += string.Format("{0:+0.00;-0.00;0.00} Failure!", luck.Modifiers[team]);
                             }
-                            luck.Res = eventEntry;
+                            luck.Res = res;
                             luck.DiceType = DiceType.D6;
                             luck.Dices.Add(dice);
                         }
@@ -402,72 +402,72 @@ namespace BB2Replayer.Replay
                     case BoardActionType.BombReThrow:
 
                         // For both passes and bombs there's no difference when aggregating the luck, so lets just:
-                        string throwItem = eventEntry.Parent.ActionType == BoardActionType.Pass ? "ball" : "bomb";
+                        string throwItem = res.Parent.ActionType == BoardActionType.Pass ? "ball" : "bomb";
 
-                        switch (eventEntry.RollType)
+                        switch (res.RollType)
                         {
                             case (RollType.ThrowTeamMateScatter):
                                 break;
                             case RollType.Animosity:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.AlwaysHungry:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Loner:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Pro:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.SafeThrow:
-                                NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                                NewD6LuckEventResult(LuckType.Ball, res);
                                 break;
                             case RollType.HailMaryPass:
-                                NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                                NewD6LuckEventResult(LuckType.Ball, res);
                                 break;
                             case RollType.Throw:
                                 // A throw with no requirement makes no event, so the
                                 // requirement-less-dice error in NewD6LuckEventResult is never
                                 // reached for throws.
-                                if (eventEntry.Requirement > 0)
+                                if (res.Requirement > 0)
                                 {
                                     // NewD6LuckEventResult returns null whenever it skips a roll,
                                     // so the text is appended only to a real event.
-                                    LuckEvent llt = NewD6LuckEventResult(LuckType.Ball, eventEntry);
-                                    if (llt != null)
+                                    LuckEvent throwLuck = NewD6LuckEventResult(LuckType.Ball, res);
+                                    if (throwLuck != null)
                                     {
-                                        llt.Text += " (" + throwItem + ")";
+                                        throwLuck.Text += " (" + throwItem + ")";
                                     }
                                 }
                                 break;
                             case RollType.ThrowTeamMate:
-                                LuckEvent ll = NewD6LuckEventResult(LuckType.Ball, eventEntry);
-                                if (ll != null)
+                                LuckEvent throwTeamMateLuck = NewD6LuckEventResult(LuckType.Ball, res);
+                                if (throwTeamMateLuck != null)
                                 {
-                                    ll.Text += " (Team-Mate)";
+                                    throwTeamMateLuck.Text += " (Team-Mate)";
                                 }
                                 break;
                             case RollType.Intercept:
-                                switch (eventEntry.RequestType)
+                                switch (res.RequestType)
                                 {
                                     case ResultRequestType.Outcome:
                                         LuckEvent interceptLuck;
-                                        if (eventEntry.CoachChoices.ListCells.Count > 0)
+                                        if (res.CoachChoices.ListCells.Count > 0)
                                         {
                                             // If the interception was successful
-                                            if (match.GetPlayerFromPos(eventEntry.CoachChoices.ListCells[0], eventEntry.Parent.EventId).TeamId != eventEntry.CoachChoices.ConcernedTeam)
+                                            if (match.GetPlayerFromPos(res.CoachChoices.ListCells[0], res.Parent.EventId).TeamId != res.CoachChoices.ConcernedTeam)
                                             {
-                                                interceptLuck = NewD6LuckEventResult(LuckType.Ball, eventEntry, true); // Opposing coach rolled the dice
+                                                interceptLuck = NewD6LuckEventResult(LuckType.Ball, res, true); // Opposing coach rolled the dice
                                             }
                                             else
                                             {
-                                                interceptLuck = NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                                                interceptLuck = NewD6LuckEventResult(LuckType.Ball, res);
                                             }
                                         }
                                         else
                                         {
-                                            interceptLuck = NewD6LuckEventResult(LuckType.Ball, eventEntry);
+                                            interceptLuck = NewD6LuckEventResult(LuckType.Ball, res);
                                         }
                                         if (interceptLuck != null)
                                         {
@@ -478,12 +478,12 @@ namespace BB2Replayer.Replay
 
                                         break;
                                     default:
-                                        logger.Error("Luck - Unexpected request type " + eventEntry.RequestType.ToString() + " in " + eventEntry.RollType.ToString() + " nr " + eventEntry.Parent.EventId.ToString());
+                                        logger.Error("Luck - Unexpected request type " + res.RequestType.ToString() + " in " + res.RollType.ToString() + " nr " + res.Parent.EventId.ToString());
                                         break;
                                 }
                                 break;
                             default:
-                                logger.Error("Luck - Unexpected rolltype " + eventEntry.RollType.ToString() + " in action " + eventEntry.Parent.ActionType.ToString() + " nr " + eventEntry.Parent.EventId.ToString());
+                                logger.Error("Luck - Unexpected rolltype " + res.RollType.ToString() + " in action " + res.Parent.ActionType.ToString() + " nr " + res.Parent.EventId.ToString());
                                 break;
                         }
 
@@ -495,19 +495,19 @@ namespace BB2Replayer.Replay
                     case BoardActionType.MultipleBlock:
                     case BoardActionType.MultipleBlockStab:
 
-                        switch (eventEntry.RollType)
+                        switch (res.RollType)
                         {
                             case RollType.GFI:
-                                NewD6LuckEventResult(LuckType.Move, eventEntry);
+                                NewD6LuckEventResult(LuckType.Move, res);
                                 break;
                             case RollType.JumpUpBlock:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Loner:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Dauntless:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.PushBack:
                                 break;
@@ -515,7 +515,7 @@ namespace BB2Replayer.Replay
                                 break;
                             case RollType.Block:
                             case RollType.MultipleBlock:
-                                switch (eventEntry.RequestType)
+                                switch (res.RequestType)
                                 {
                                     case ResultRequestType.Outcome:
                                         break;
@@ -524,32 +524,32 @@ namespace BB2Replayer.Replay
                                     case ResultRequestType.ChooseCell2:
                                         break;
                                     case ResultRequestType.ChooseWhetherToReroll:
-                                        AddBlockRoll(eventEntry);
+                                        AddBlockRoll(res);
                                         break;
                                     case ResultRequestType.ChooseDiceNoRR:
-                                        AddBlockRoll(eventEntry);
+                                        AddBlockRoll(res);
                                         break;
                                     case ResultRequestType.ChooseDiceOrRR:
-                                        AddBlockRoll(eventEntry);
+                                        AddBlockRoll(res);
                                         break;
                                     case ResultRequestType.UseSkill:
-                                        switch (eventEntry.SubResultType)
+                                        switch (res.SubResultType)
                                         {
                                             case 35:    // Frenzy block; I don't know what that subtype means, but I've only seen it as such
                                             case 57:    // I don't know what 57 means either, but it shows up a lot.
                                                 break;
                                             default:
-                                                eventEntry.Parent.AddError("LUCK - Unexpected SubResult " + eventEntry.SubResultType.ToString() + " in block requesttype 4");
+                                                res.Parent.AddError("LUCK - Unexpected SubResult " + res.SubResultType.ToString() + " in block requesttype 4");
                                                 break;
                                         }
                                         break;
                                     default:
-                                        eventEntry.Parent.AddError(" LUCK - Unexpected RequestType " + eventEntry.RequestType.ToString() + " for RollType Block at");
+                                        res.Parent.AddError(" LUCK - Unexpected RequestType " + res.RequestType.ToString() + " for RollType Block at");
                                         break;
                                 }
                                 break;
                             case RollType.Stab:
-                                NewD6LuckEventResult(LuckType.Block, eventEntry);
+                                NewD6LuckEventResult(LuckType.Block, res);
                                 break;
                             case RollType.StandFirm:
                             case RollType.Juggernaut:
@@ -559,13 +559,13 @@ namespace BB2Replayer.Replay
                             case RollType.StumbleDodge:
                                 break;
                             case RollType.Chainsaw:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.FoulAppearance:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Pro:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Tentacles:
                             case RollType.TakeRoot:
@@ -573,44 +573,44 @@ namespace BB2Replayer.Replay
                             case RollType.PilingOnInjury:
                             case RollType.GentleGustOfWind:
                             default:
-                                eventEntry.Parent.AddError("Luck - UNEXPECTED BLOCK ROLLTYPE " + eventEntry.RollType.ToString());
+                                res.Parent.AddError("Luck - UNEXPECTED BLOCK ROLLTYPE " + res.RollType.ToString());
                                 break;
                         }
                         break;
                     case BoardActionType.Referee:
 
-                        switch (eventEntry.RollType)
+                        switch (res.RollType)
                         {
                             case RollType.RefereeFoulCheck:
                                 {
                                     bool hasRooted = true;
-                                    bool seen = false;
+                                    bool unseen = false;
                                     // ResultType decides what is scored. 0 scores a success and 3
                                     // a failure. 2 scores a failure only when dice are listed. 1,
                                     // and 2 without dice, make no event. An unknown value is
                                     // logged and then scored as a failure.
-                                    switch (eventEntry.ResultType)
+                                    switch (res.ResultType)
                                     {
                                         case 3:
-                                            seen = false;
+                                            unseen = false;
                                             break;
                                         case 2:
-                                            seen = false;
-                                            if (eventEntry.CoachChoices.ListDices.Count <= 0)
+                                            unseen = false;
+                                            if (res.CoachChoices.ListDices.Count <= 0)
                                             {
                                                 // Lucky enough not to be seen
                                                 hasRooted = false;
                                             }
                                             break;
                                         case 1:
-                                            seen = false;
+                                            unseen = false;
                                             hasRooted = false;
                                             break;
                                         case 0:
-                                            seen = true;
+                                            unseen = true;
                                             break;
                                         default:
-                                            logger.Error("Luckparser: Referee, unknown resulttype "+eventEntry.ResultType);
+                                            logger.Error("Luckparser: Referee, unknown resulttype "+res.ResultType);
                                             break;
                                     }
 
@@ -677,34 +677,34 @@ namespace BB2Replayer.Replay
                                     {
                                         throw new Exception("There were 0 relevant rolls to referee action, that's a bug right there");
                                     }
-                                    // chanceOfDouble holds the chance of no doubles over rollCount
+                                    // chanceOfNoDoubles holds the chance of no doubles over rollCount
                                     // 2D6 rolls. One roll gives 0.833, and two give ≈ 0.694.
-                                    double chanceOfDouble = Get2D6ChanceOfNotRollingAnyDoubles(rollCount);
+                                    double chanceOfNoDoubles = Get2D6ChanceOfNotRollingAnyDoubles(rollCount);
                                     LuckEvent refLuck = NewLuckEvent(eventBoardAction, LuckType.Misc);
                                     // The score is credited to the team of the player on the
                                     // result's parent action.
-                                    int teamMisfortune = eventEntry.Parent.PlayerParser.TeamId;
+                                    int teamMisfortune = res.Parent.PlayerParser.TeamId;
 
-                                    refLuck.Text += " - " + eventEntry.RollType.GetLabel() + " -" + dices;
-                                    if (seen)
+                                    refLuck.Text += " - " + res.RollType.GetLabel() + " -" + dices;
+                                    if (unseen)
                                     {
                                         // A success scores 1 - p and a failure scores -p. Example
                                         // with two rolls: +0.31 or -0.69.
-                                        refLuck.Modifiers[teamMisfortune] = 1 - chanceOfDouble;
+                                        refLuck.Modifiers[teamMisfortune] = 1 - chanceOfNoDoubles;
                                     }
                                     else
                                     {
-                                        refLuck.Modifiers[teamMisfortune] = -chanceOfDouble;
+                                        refLuck.Modifiers[teamMisfortune] = -chanceOfNoDoubles;
                                     }
-                                    refLuck.Description = string.Format("Avoid doubles on {0} 2D6 rolls: ({1:0.0}%): {2:+0.00;-0.00;0.00} {3}!", rollCount, chanceOfDouble * 100, refLuck.Modifiers[teamMisfortune], seen ? "Success" : "Failure");
-                                    refLuck.Res = eventEntry;
+                                    refLuck.Description = string.Format("Avoid doubles on {0} 2D6 rolls: ({1:0.0}%): {2:+0.00;-0.00;0.00} {3}!", rollCount, chanceOfNoDoubles * 100, refLuck.Modifiers[teamMisfortune], unseen ? "Success" : "Failure");
+                                    refLuck.Res = res;
                                 }
                                 break;
                             case RollType.Bribe:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry, false, true);
+                                NewD6LuckEventResult(LuckType.Misc, res, false, true);
                                 break;
                             default:
-                                logger.Error("Luck - UNEXPECTED Referee ROLLTYPE " + eventEntry.RollType.ToString() + " in event " + eventBoardAction.EventId.ToString());
+                                logger.Error("Luck - UNEXPECTED Referee ROLLTYPE " + res.RollType.ToString() + " in event " + eventBoardAction.EventId.ToString());
                                 break;
                         }
 
@@ -712,9 +712,7 @@ namespace BB2Replayer.Replay
                     case BoardActionType.Foul:
                     case BoardActionType.KnockDown:
 
-                        _ = eventEntry.CoachChoices.ListDices;
-
-                        switch (eventEntry.RollType)
+                        switch (res.RollType)
                         {
                             case RollType.None:
                                 break;
@@ -723,37 +721,37 @@ namespace BB2Replayer.Replay
                             case RollType.RaiseTheDead:
                                 break;
                             case RollType.ArmourBreak:
-                                NewD6LuckEventResult(LuckType.Armour, eventEntry);
+                                NewD6LuckEventResult(LuckType.Armour, res);
                                 break;
                             case RollType.Injury:
                                 // Injury luck likewise goes to the team opposite ConcernedTeam.
-                                NewD6LuckEventResult(LuckType.Injury, eventEntry, true);
+                                NewD6LuckEventResult(LuckType.Injury, res, true);
                                 break;
                             case RollType.ChainsawArmourBreak:
-                                NewD6LuckEventResult(LuckType.Armour, eventEntry);
+                                NewD6LuckEventResult(LuckType.Armour, res);
                                 break;
                             case RollType.Regeneration:
-                                NewD6LuckEventResult(LuckType.Misc, eventEntry);
+                                NewD6LuckEventResult(LuckType.Misc, res);
                                 break;
                             case RollType.Casualty:
-                                AddCasualtyRoll(eventEntry);
+                                AddCasualtyRoll(res);
                                 break;
                             case RollType.PilingOnArmour:
                                 // The second roll is only used if the first fails, so this one is 1
-                                if (eventEntry.CoachChoices.Reroll == 1)
+                                if (res.CoachChoices.Reroll == 1)
                                 {
-                                    NewD6LuckEventResult(LuckType.Armour, eventEntry);
+                                    NewD6LuckEventResult(LuckType.Armour, res);
                                 }
                                 break;
                             case RollType.PilingOnInjury:
                                 // The second roll is only used if the first fails, so this one is 1
-                                if (eventEntry.CoachChoices.Reroll == 1)
+                                if (res.CoachChoices.Reroll == 1)
                                 {
-                                    NewD6LuckEventResult(LuckType.Injury, eventEntry);
+                                    NewD6LuckEventResult(LuckType.Injury, res);
                                 }
                                 break;
                             default:
-                                logger.Error("LUCK - " + eventEntry.Parent.ActionType.ToString() + " unexpected rolltype " + eventEntry.RollType.ToString() + " event " + eventEntry.Parent.EventId.ToString()+"/"+ eventBoardAction.EventId.ToString());
+                                logger.Error("LUCK - " + res.Parent.ActionType.ToString() + " unexpected rolltype " + res.RollType.ToString() + " event " + res.Parent.EventId.ToString()+"/"+ eventBoardAction.EventId.ToString());
                                 break;
                         }
 
@@ -1465,13 +1463,13 @@ namespace BB2Replayer.Replay
                 }
             }
 
-            int diceSize = ValidateD6(res.CoachChoices.ListDices);
+            int diceCount = ValidateD6(res.CoachChoices.ListDices);
             int diceSum = GetDiceSum(res.CoachChoices.ListDices);
 
             foreach (DiceModifier mod in res.ListModifiers)
             {
                 // These modifiers are already accounted for in the BlockPlayerInstance
-                if (mod.Type == DiceModifierType.MightyBlowInjury || (mod.Type == DiceModifierType.SkillModifier && (mod.Skill == 27 || mod.Skill == 13)))
+                if (mod.Type == DiceModifierType.MightyBlowInjury || (mod.Type == DiceModifierType.SkillModifier && (mod.Skill == (int)SkillType.MightyBlow || mod.Skill == (int)SkillType.DirtyPlayer)))
                 {
                     if (res.RollType == RollType.Injury || res.RollType == RollType.PilingOnInjury)
                     {
@@ -1500,10 +1498,10 @@ namespace BB2Replayer.Replay
 
             double chance = 0;
 
-            if (diceSize == 1)
+            if (diceCount == 1)
             {
                 // Auto-sucks are diceroll of 1, automatic success is req <= 1 (can't happen naturally)
-                if (diceSize == 1 && req <= 2)
+                if (diceCount == 1 && req <= 2)
                 {
                     // Example: 4+ with a +3 modifier becomes 1+ and is held at 2+, giving chance
                     // 5/6. A rolled 1 still fails because the comparison below uses the held
@@ -1512,13 +1510,13 @@ namespace BB2Replayer.Replay
                 }
                 // A target above 6 is held at 6+, so a natural 6 still succeeds. The chance then
                 // stays at 1/6 instead of reaching zero or going negative.
-                if (diceSize == 1 && req >= 6)
+                if (diceCount == 1 && req >= 6)
                 {
                     req = 6;
                 }
                 chance = Get1D6ChanceOfAtLeast(req);
             }
-            else if (diceSize == 2)
+            else if (diceCount == 2)
             {
                 // Two dice are judged on their sum. Example: 8+ on 2D6 is 15/36 ≈ 0.417.
                 chance = Get2D6ChanceOfAtLeastSum(req);
@@ -1526,10 +1524,10 @@ namespace BB2Replayer.Replay
             else
             {
                 // Three or more dice are not scored and throw.
-                throw new Exception("Unexpected dice count " + diceSize.ToString() + "!");
+                throw new Exception("Unexpected dice count " + diceCount.ToString() + "!");
             }
 
-            summary = string.Format("{0}+ on {1}D6 ({2:0.0}%): ", req, diceSize, chance * 100);
+            summary = string.Format("{0}+ on {1}D6 ({2:0.0}%): ", req, diceCount, chance * 100);
 
             // A success scores 1 - chance and a failure scores -chance, so the expected score of
             // any roll is zero. Example: 4+ on 1D6 (chance 0.5) gives +0.50 or -0.50. 2+ (chance

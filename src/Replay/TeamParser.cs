@@ -58,9 +58,7 @@ namespace BB2Replayer.Replay
 
         public string GetTeamInfoString()
         {
-            string text = GetHomeOrAway() + " team: " + Team.Name + " (" + Team.Race.GetLabel() + "). Coach: " + Team.CoachName + ".";
-
-            return text;
+            return GetHomeOrAway() + " team: " + Team.Name + " (" + Team.Race.GetLabel() + "). Coach: " + Team.CoachName + ".";
         }
 
         public string GetPlayerNameFromMatchPlayerId(int MatchPlayerId)
@@ -474,7 +472,6 @@ namespace BB2Replayer.Replay
             // The board-state values go into StatsStart, while ParsePlayerResult fills StatsEnd.
             // Skills are not read here.
             Database.ContentPlayer.PlayerMatchStats playerMatchStatsStart = playerParser.Player.PlayerMatches[match.Id].StatsStart;
-            Database.ContentPlayer.PlayerMatchStats _ = playerParser.Player.PlayerMatches[match.Id].StatsEnd;
             // Get player stats
             if (data["Ma"] != null)
                 playerMatchStatsStart.MA = Int32.Parse(data["Ma"].InnerText);
@@ -514,7 +511,7 @@ namespace BB2Replayer.Replay
         {
 
             // First collect the ids of the expelled players
-            List<int> expelledLobbyIds = new List<int>();
+            List<int> expelledPlayerIds = new List<int>();
 
             // This scans the whole document, so both teams' expulsions are found. Ids belonging to
             // the other team simply match no roster player.
@@ -525,22 +522,22 @@ namespace BB2Replayer.Replay
                 // node, and its Id is a match player id.
                 XmlElement playerStateData = xmlNode.ParentNode.ParentNode["Data"];
                 int currentPlayerId = Int32.Parse(playerStateData["Id"].InnerText);
-                string text = playerStateData["Name"].InnerText;
+                string playerName = playerStateData["Name"].InnerText;
 
                 // The same player can appear more than once, so ids are de-duplicated.
-                if (!expelledLobbyIds.Contains(currentPlayerId))
+                if (!expelledPlayerIds.Contains(currentPlayerId))
                 {
-                    expelledLobbyIds.Add(currentPlayerId);
+                    expelledPlayerIds.Add(currentPlayerId);
                 }
             }
 
             // Then check if any player in roster was expelled
-            foreach (int expelledPlayerLobbyId in expelledLobbyIds)
+            foreach (int expelledPlayerId in expelledPlayerIds)
             {
                 PlayerParser selectedPlayer = null;
                 foreach (PlayerParser player in roster)
                 {
-                    if (player.MatchPlayerId == expelledPlayerLobbyId)
+                    if (player.MatchPlayerId == expelledPlayerId)
                     {
                         selectedPlayer = player;
                         break;

@@ -830,8 +830,8 @@ namespace BB2Replayer.Replay.EventEntries
                                     break;
                                 case ResultRequestType.ChooseCell:
                                     AddLine(name + " attempts to throw the " + subject + " from " + OrderFrom + " to " + OrderTo);
-                                    string otherTeamName2 = MatchParser.GetTeamName(res.CoachChoices.ConcernedTeam);
-                                    AddLine(otherTeamName2 + " is choosing a player to attempt interception");
+                                    string interceptingTeamName = MatchParser.GetTeamName(res.CoachChoices.ConcernedTeam);
+                                    AddLine(interceptingTeamName + " is choosing a player to attempt interception");
                                     break;
                                 default:
                                     AddError("Unexpected request type " + res.RequestType + " for " + ActionType + " rollType " + res.RollType);
@@ -912,7 +912,7 @@ namespace BB2Replayer.Replay.EventEntries
         public static bool PlayerUsesSkill(BoardActionResult res, out PlayerParser skillPlayer, out SkillType skillType, out bool rerollSkill)
         {
             skillPlayer = null;
-            skillType = 0;
+            skillType = SkillType.None;
             rerollSkill = false;
             // Any request other than UseSkill is quietly "no skill" with no error. Only the
             // malformed UseSkill cases below are reported.
@@ -1006,7 +1006,7 @@ namespace BB2Replayer.Replay.EventEntries
             if(res.Requirement <= 0){
                 throw new Exception("IsD6RollSuccessful doesn't know what to do if requirement is " + res.Requirement);
             }
-            int firstDice = LuckParser.ValidateD6(res.CoachChoices.ListDices);
+            int diceCount = LuckParser.ValidateD6(res.CoachChoices.ListDices);
             int sum = LuckParser.GetDiceSum(res.CoachChoices.ListDices);
             foreach(DiceModifier mod in res.ListModifiers){
                 sum += mod.Value;
@@ -1037,10 +1037,10 @@ namespace BB2Replayer.Replay.EventEntries
             else
             {
                 // natural 1
-                if(firstDice == 1 && res.CoachChoices.ListDices[0] == 1){
+                if(diceCount == 1 && res.CoachChoices.ListDices[0] == 1){
                     return false;
                 // natural 6
-                }else if((firstDice == 1 && res.CoachChoices.ListDices[0] == 6) || sum >= res.Requirement){
+                }else if((diceCount == 1 && res.CoachChoices.ListDices[0] == 6) || sum >= res.Requirement){
                     return true;
                 }
 
@@ -1068,7 +1068,7 @@ namespace BB2Replayer.Replay.EventEntries
                 rollString += res.Requirement + "+: ";
             }
             rollString += LuckParser.GetDiceString(res.CoachChoices.ListDices);
-            int firstDice = LuckParser.ValidateD6(res.CoachChoices.ListDices);
+            int diceCount = LuckParser.ValidateD6(res.CoachChoices.ListDices);
             int sum = LuckParser.GetDiceSum(res.CoachChoices.ListDices);
             // Modifiers are printed with an explicit sign, and zero-valued ones add no text. An
             // unknown modifier type is reported but still counted in the sum, so the verdict
@@ -1116,10 +1116,10 @@ namespace BB2Replayer.Replay.EventEntries
                 else
                 {
                     // natural 1
-                    if(firstDice == 1 && res.CoachChoices.ListDices[0] == 1){
+                    if(diceCount == 1 && res.CoachChoices.ListDices[0] == 1){
                         rollString += " (failure)";
                     // natural 6
-                    }else if((firstDice == 1 && res.CoachChoices.ListDices[0] == 6) || sum >= res.Requirement){
+                    }else if((diceCount == 1 && res.CoachChoices.ListDices[0] == 6) || sum >= res.Requirement){
                         rollString += " (success)";
                     }else{
                         // sum is too short
@@ -1176,14 +1176,13 @@ namespace BB2Replayer.Replay.EventEntries
         // returns [(11...18), (21...28), (31...38)] + [41...48] + [51...58] + [61...69]
         public static CasualtyType GetCasualtyType(int diceRoll)
         {
-            int currentRoll = diceRoll;
             // The loop body returns at once, so this runs at most once and acts as a plain range
             // test.
-            while((currentRoll >= 11 && currentRoll <= 18) || (currentRoll >= 21 && currentRoll <= 28) || (currentRoll >= 31 && currentRoll <= 38))
+            while((diceRoll >= 11 && diceRoll <= 18) || (diceRoll >= 21 && diceRoll <= 28) || (diceRoll >= 31 && diceRoll <= 38))
             {
                 return CasualtyType.BadlyHurt;
             }
-            switch (currentRoll)
+            switch (diceRoll)
             {
                 case 41:
                     return CasualtyType.BrokenRibs;
@@ -1218,7 +1217,7 @@ namespace BB2Replayer.Replay.EventEntries
                 case 58:
                     return CasualtyType.SmashedCollarBone;
                 default:
-                    if(currentRoll >= 61 && currentRoll <= 69)
+                    if(diceRoll >= 61 && diceRoll <= 69)
                     {
                         return CasualtyType.Dead;
                     }
