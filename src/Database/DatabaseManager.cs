@@ -450,11 +450,11 @@ namespace BB2Replayer.Database
         /// <summary>
         /// The argument is looked up as a match id in the matches table.
         /// </summary>
-        public FileEntry GetFileEntryFromMatchId(String md5)
+        public FileEntry GetFileEntryFromMatchId(String matchId)
         {
-            if (database.Matches.ContainsKey(md5))
+            if (database.Matches.ContainsKey(matchId))
             {
-                return database.Matches[md5].GetFile();
+                return database.Matches[matchId].GetFile();
             }
             return null;
         }
@@ -526,7 +526,7 @@ namespace BB2Replayer.Database
         private bool ImportFileEntries(List<FileEntry> allFiles, bool updateRelPath, String extension)
         {
             App app = Application.Current as App;
-            bool screwedUp = false;
+            bool databaseChanged = false;
             List<FileEntry> files = allFiles.Where(f => Path.GetExtension(f.Path).ToLower() == extension).ToList();
             if (files.Count > 0)
             {
@@ -560,7 +560,7 @@ namespace BB2Replayer.Database
                             database.Files[file.Md5] = file;
                             // Any newly added file marks the database as changed, even if parsing
                             // later fails.
-                            screwedUp = true;
+                            databaseChanged = true;
                             var _unused_ = new ReplayParser(file, logger, true); // will queue team importing if possible
                         }
                         else if (updateRelPath)
@@ -583,7 +583,7 @@ namespace BB2Replayer.Database
                 ReplayParser.WaitForParsers(logger); // wait for team importing to finish
             }
 
-            return screwedUp;
+            return databaseChanged;
         }
 
         public bool ImportDirectoryAndParseMatches(String path, bool updateRelPath = false)
@@ -593,16 +593,15 @@ namespace BB2Replayer.Database
             List<FileEntry> files = new List<FileEntry>();
             GetBbrzFiles(files, path);
 
-            int count = 0;
             logger.Log("Found " + files.Count + " files", LogEntryType.Normal, "Normal", ThemeColour.Foreground);
 
-            bool screwedUp = count != 0;
+            bool databaseChanged = false;
             // The .bbrz files are handled first. Since ImportFileEntries waits for its parsers,
             // admin result files are only parsed after every replay in the directory has been
             // parsed.
-            screwedUp |= ImportFileEntries(files, updateRelPath, ".bbrz");
-            screwedUp |= ImportFileEntries(files, updateRelPath, AdminResult.AdminResultExtension);
-            return screwedUp; // should learn how to do this properly, with list/map/collection/object.. don't know the proper name
+            databaseChanged |= ImportFileEntries(files, updateRelPath, ".bbrz");
+            databaseChanged |= ImportFileEntries(files, updateRelPath, AdminResult.AdminResultExtension);
+            return databaseChanged; // should learn how to do this properly, with list/map/collection/object.. don't know the proper name
         }
 
         private String GetBB2DocDir()
@@ -687,12 +686,12 @@ namespace BB2Replayer.Database
 
             logger.Header("Looking for .bbrz files in BB2Replayer data directory: ");
             logger.Log(settings.Current.DataDir, LogEntryType.Normal, "Normal", ThemeColour.Foreground);
-            bool flw = ImportDirectoryAndParseMatches(settings.Current.DataDir, true);
+            bool databaseChanged = ImportDirectoryAndParseMatches(settings.Current.DataDir, true);
 
             // The import time is stored even when single files failed to import.
             settings.Current.DataDirLastImported = DateTime.Now;
             settings.Save();
-            return flw;
+            return databaseChanged;
         }
 
         private bool ImportBB2Dir()
@@ -780,7 +779,7 @@ namespace BB2Replayer.Database
         private void OpenDatabase()
         {
             String path = settings.Current.DataDir + "\\" + databaseFile;
-            string path2 = settings.Current.DataDir + "\\" + databaseMetaFile;
+            string metaPath = settings.Current.DataDir + "\\" + databaseMetaFile;
             try
             {
                 Directory.CreateDirectory(settings.Current.DataDir);
@@ -806,7 +805,7 @@ namespace BB2Replayer.Database
                 // If db.version is missing, File.ReadAllLines throws FileNotFoundException, which
                 // leads to the first-run branch below. A malformed number makes int.Parse throw
                 // FormatException, which leads to the "out of date" rebuild.
-                foreach (String line in File.ReadAllLines(path2))
+                foreach (String line in File.ReadAllLines(metaPath))
                 {
                     int pos = 0;
                     while (pos >= 0 && pos < line.Length)
@@ -898,13 +897,13 @@ namespace BB2Replayer.Database
                     "The database will now be rebuilt from scratch, which may take a while.", "Database needs rebuilding");
             }
 
-            bool screwedUp = false;
+            bool databaseChanged = false;
 
             try
             {
                 // This runs before the imports. Entries it drops no longer match by md5 in
                 // GetFileEntry, so the imports below add and parse those files again.
-                screwedUp |= VerifyDatabaseFiles();
+                databaseChanged |= VerifyDatabaseFiles();
             }
             catch (Exception e)
             {
@@ -917,7 +916,7 @@ namespace BB2Replayer.Database
                 ReplayParser.SetMaxJobs(settings.Current.MaxJobs);
                 try
                 {
-                    screwedUp |= ImportDataDir();
+                    databaseChanged |= ImportDataDir();
                 }
                 catch (Exception e)
                 {
@@ -927,7 +926,7 @@ namespace BB2Replayer.Database
 
                 try
                 {
-                    screwedUp |= ImportBB2Dir();
+                    databaseChanged |= ImportBB2Dir();
                 }
                 catch (Exception e)
                 {
@@ -955,19 +954,18 @@ namespace BB2Replayer.Database
 
             try
             {
-                screwedUp |= this.FileList.VerifyFileList(logger, database, this); // this might add some matches that otherwise wasn't CreatewebReports
+                databaseChanged |= this.FileList.VerifyFileList(logger, database, this); // this might add some matches that otherwise wasn't CreatewebReports
             }
             catch(Exception e)
             {
                 logger.Error("Failed to verify File List: " + e.Message);
             }
 
-            screwedUp |= AddDummyTeam();
+            databaseChanged |= AddDummyTeam();
 
-            // screwedUp works as a "database changed" flag. Only when an import, a repair or the
-            // dummy team changed something is db.bin rewritten. Otherwise the contents are only
+            // Only when an import, a repair or the dummy team changed something is db.bin rewritten. Otherwise the contents are only
             // logged, which SaveDatabase would also do through its own Log() call.
-            if (screwedUp)
+            if (databaseChanged)
             {
                 SaveDatabase();
             }
@@ -1002,7 +1000,7 @@ namespace BB2Replayer.Database
 
         private bool VerifyDatabaseFiles()
         {
-            bool screwedUp = false;
+            bool databaseChanged = false;
             var dataDir = settings.Current.DataDir;
             // The keys are copied with ToList so entries can be removed while looping. A removed
             // entry is still checked by the later tests. Removing a key that is already gone is a
@@ -1013,7 +1011,7 @@ namespace BB2Replayer.Database
                 {
                     logger.Error("Empty key in files list, should never have happened, removing...");
                     database.Files.Remove(key);
-                    screwedUp = true;
+                    databaseChanged = true;
                     continue;
                 }
                 FileEntry fileEntry = database.Files[key];
@@ -1033,7 +1031,7 @@ namespace BB2Replayer.Database
                     logger.Error("  Path: " + fileEntry.Path);
                     logger.Error("  RelPath: " + fileEntry.RelPath);
                     database.Files.Remove(key);
-                    screwedUp = true;
+                    databaseChanged = true;
                 }
 
                 // Entries with a blank RelPath skip the existence check, for example those created
@@ -1042,8 +1040,8 @@ namespace BB2Replayer.Database
                 if (!String.IsNullOrWhiteSpace(fileEntry.RelPath))
                 {
                     var absolutePath = dataDir + "/" + fileEntry.RelPath + "/" + fileEntry.FileName;
-                    // These removals and the one below leave screwedUp unchanged, so on their own
-                    // they do not cause a save.
+                    // These removals and the one below leave databaseChanged unchanged, so on their
+                    // own they do not cause a save.
                     if (!File.Exists(absolutePath))
                     {
                         logger.Error("Could not find file: " + absolutePath + ", removing from database");
@@ -1058,13 +1056,13 @@ namespace BB2Replayer.Database
                 }
             }
 
-            return screwedUp;
+            return databaseChanged;
         }
 
         public void SaveDatabase()
         {
             String path = settings.Current.DataDir + "\\" + databaseFile;
-            string path2 = settings.Current.DataDir + "\\" + databaseMetaFile;
+            string metaPath = settings.Current.DataDir + "\\" + databaseMetaFile;
             try
             {
                 Directory.CreateDirectory(settings.Current.DataDir);
@@ -1100,7 +1098,7 @@ namespace BB2Replayer.Database
                 meta += Environment.NewLine;
                 meta += "databaseReportVersion=" + databaseReportVersion + ";";
 
-                File.WriteAllText(path2, meta);
+                File.WriteAllText(metaPath, meta);
 
 
 

@@ -91,8 +91,7 @@ namespace BB2Replayer.Database
                 throw new Exception("GetTeam could not find team " + ((int)type) + " in array of size " + TeamLobbyIds.Length);
             }
             var id   = TeamLobbyIds[(int)type];
-            var ret = ((App)System.Windows.Application.Current).DatabaseManager.GetTeamFromLobbyId(id);
-            return ret;
+            return ((App)System.Windows.Application.Current).DatabaseManager.GetTeamFromLobbyId(id);
         }
 
         public List< Team >     GetTeams()

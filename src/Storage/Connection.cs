@@ -574,15 +574,15 @@ namespace BB2Replayer.Storage
             try
             {
                 Message msg = new Message();
-                int numRead = msg.GetHeaderSize();
+                int bytesToRead = msg.GetHeaderSize();
                 int totalBytesRead = 0;
                 NetworkStream clientStream = tcpClient.GetStream();
 
                 // Read header
-                byte[] headerBuff = new byte[numRead];
-                while (totalBytesRead < numRead)
+                byte[] headerBuff = new byte[bytesToRead];
+                while (totalBytesRead < bytesToRead)
                 {
-                    int bytesRead = clientStream.Read(headerBuff, totalBytesRead, numRead - totalBytesRead);
+                    int bytesRead = clientStream.Read(headerBuff, totalBytesRead, bytesToRead - totalBytesRead);
                     if (bytesRead <= 0) throw new Exception("Connection closed by server");
                     totalBytesRead += bytesRead;
                 }
@@ -590,14 +590,14 @@ namespace BB2Replayer.Storage
                 if(heavyDebugLog) logger.Log("..received header");
 
                 // Read payload
-                numRead = msg.GetPayloadSize();
+                bytesToRead = msg.GetPayloadSize();
                 totalBytesRead = 0;
-                if (numRead > 0)
+                if (bytesToRead > 0)
                 {
-                    byte[] payloadBuff = msg.AllocateNewPayloadBuffer(numRead);
-                    while (totalBytesRead < numRead)
+                    byte[] payloadBuff = msg.AllocateNewPayloadBuffer(bytesToRead);
+                    while (totalBytesRead < bytesToRead)
                     {
-                        int bytesRead = clientStream.Read(payloadBuff, totalBytesRead, numRead - totalBytesRead);
+                        int bytesRead = clientStream.Read(payloadBuff, totalBytesRead, bytesToRead - totalBytesRead);
                         if (bytesRead <= 0) throw new Exception("Connection closed by server");
                         totalBytesRead += bytesRead;
                     }

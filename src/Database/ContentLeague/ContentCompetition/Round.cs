@@ -24,12 +24,12 @@ namespace BB2Replayer.Database.ContentLeague.ContentCompetition
         {
             App app = (App)System.Windows.Application.Current;
             Dictionary<string, Match> team_match = new Dictionary<string, Match>();
-            foreach (string md5 in MatchIds)
+            foreach (string match_id in MatchIds)
             {
                 // Duplicates are grouped by the match's Name, not by the id stored in MatchIds.
-                Match match     = app.DatabaseManager.GetMatchFromId(md5);
-                string match_id = match.Name;
-                Match prev_match = team_match.ContainsKey(match_id) ? team_match[match_id] : null;
+                Match match     = app.DatabaseManager.GetMatchFromId(match_id);
+                string match_name = match.Name;
+                Match prev_match = team_match.ContainsKey(match_name) ? team_match[match_name] : null;
                 if (prev_match != null)
                 {
                     // Keeps the earlier entry when it is non-admin and the new one is admin.
@@ -37,17 +37,17 @@ namespace BB2Replayer.Database.ContentLeague.ContentCompetition
                     {
                         if (prev_match.CompletionStatus == CompletionStatus.AdminResult && match.CompletionStatus != CompletionStatus.AdminResult)
                         {
-                            team_match[match_id] = match;
+                            team_match[match_name] = match;
                         }
                         else if ( match.Finished >= prev_match.Finished ) 
                         {
-                            team_match[match_id] = match;
+                            team_match[match_name] = match;
                         }
                     }
                 }
                 else
                 {
-                    team_match[match_id] = match;
+                    team_match[match_name] = match;
                 }
             }
             return team_match.Select(kvp => kvp.Value).Where(m => m.AdminResult != AdminResults.Deleted).ToHashSet<Match>();
