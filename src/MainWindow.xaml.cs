@@ -549,10 +549,7 @@ namespace BB2Replayer
             {
                 case "MatchReport":
                     var window = UiUtils.ActivateWindow<GetReportUrlWindow>() as GetReportUrlWindow;
-                    // The Id is passed as a string here but as a raw value in
-                    // MatchesListView_Clicked. Both calls assume a SetReport overload that accepts
-                    // the type given.
-                    window.SetReport(ReportType.Match, standing.Id.ToString());
+                    window.SetReport(ReportType.Match, standing.Id);
                     return;
 
                 case "OpenMatch":
@@ -768,7 +765,7 @@ namespace BB2Replayer
             if (!Logger.StatusReady)
             {
                 var main = Application.Current as App;
-                var res = UiUtils.OKCancel("Application busy",
+                var res = UiUtils.YesNo("Application busy",
                     "Application is busy, and closing it now may cause loss of data. " +
                     "Are you sure you wish to proceed with closing the application?");
                 if (res == MessageBoxResult.No)

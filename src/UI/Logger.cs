@@ -26,14 +26,14 @@ namespace BB2Replayer.UI {
         private List<StatusEntry> statusQueue = new List<StatusEntry>();
         public ObservableCollection<LogEntry> Entries { get; private set; } = new ObservableCollection<LogEntry>();
 
-        private TimeSpan timerMillisecondsInterval = TimeSpan.FromMilliseconds(200);
+        private TimeSpan timerInterval = TimeSpan.FromMilliseconds(200);
         private DispatcherTimer timer = new DispatcherTimer();
 
         private string _statusText = "Ready";
         private string _statusColor = "Red";
 
         public Logger() {
-            timer.Interval = timerMillisecondsInterval;
+            timer.Interval = timerInterval;
             timer.Tick += QueueDispatchTimerFunction;
             timer.Start();
         }
@@ -63,7 +63,7 @@ namespace BB2Replayer.UI {
         /// </summary>
         void QueueDispatchTimerFunction(object sender, EventArgs e) {
             // SetStatusBusy can shorten the interval to 1 ms; every tick restores 200 ms.
-            timer.Interval = timerMillisecondsInterval; // Make sure the interval is back to normal
+            timer.Interval = timerInterval; // Make sure the interval is back to normal
 
             // Consume the entry queue and add them to the observable collection
             lock (queueLock) {

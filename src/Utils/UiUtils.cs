@@ -29,7 +29,7 @@ namespace BB2Replayer.Utils
             MessageBox.Show(errorMessage, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
-        public static MessageBoxResult OKCancel(string title, string question)
+        public static MessageBoxResult YesNo(string title, string question)
         {
             return MessageBox.Show(question, title, MessageBoxButton.YesNo, MessageBoxImage.Question);
         }

@@ -206,8 +206,7 @@ namespace BB2Replayer.Utils
         public static string GetClientVersion(XmlDocument doc)
         {
             string selectorString = "/Replay/ClientVersion";
-            string version = doc.CreateNavigator().SelectSingleNode(selectorString).InnerXml;
-            return version;
+            return doc.CreateNavigator().SelectSingleNode(selectorString).InnerXml;
         }
 
         public static DateTime GetFinished(XmlDocument doc)
@@ -253,7 +252,7 @@ namespace BB2Replayer.Utils
             {
                 throw new Exception("No RowLeague entries");
             }
-            string sideBarText;
+            string replayPath;
             XmlNode node = nl[0];
             if (node["Id"] == null)
             {
@@ -263,13 +262,13 @@ namespace BB2Replayer.Utils
             {
                 throw new Exception("Not part of a league");
             }
-            string ID = node["Id"]["Value"].InnerText;
-            if(ID.Contains("LOCAL-StoreName"))
+            string leagueID = node["Id"]["Value"].InnerText;
+            if(leagueID.Contains("LOCAL-StoreName"))
             {
                 throw new Exception("Local game");
             }
             // An Id without ':' yields "League-1" through GetRowId's -1.
-            sideBarText = "League" + XmlUtils.GetRowId(ID);
+            replayPath = "League" + XmlUtils.GetRowId(leagueID);
 
             nl = doc.GetElementsByTagName("RowCompetition");
             if (nl.Count < 1)
@@ -286,14 +285,14 @@ namespace BB2Replayer.Utils
                 throw new Exception("RowCompetition Id does not contain Value");
             }
             string competitionID = node["Id"]["Value"].InnerText;
-            sideBarText += "/Competition" + XmlUtils.GetRowId(competitionID);
+            replayPath += "/Competition" + XmlUtils.GetRowId(competitionID);
 
             if(node["CurrentRound"] != null)
             {
-                sideBarText += "/Round" + node["CurrentRound"].InnerText;
+                replayPath += "/Round" + node["CurrentRound"].InnerText;
             }
 
-            return sideBarText;
+            return replayPath;
         }
 
         /// <summary>

@@ -68,19 +68,19 @@ namespace BB2Replayer.ViewModel
             {
                 // Index is TeamId plus an offset. For example, away (1) and stunned gives 1 + 4 =
                 // 5, and home and stupid gives 0 + 8 = 8.
-                idx += 6;
+                idx += (int)BrushTypes.HomeActive;
             }
             else if (status == Replay.PlayerStatus.Prone)
             {
-                idx += 2;
+                idx += (int)BrushTypes.HomeDarker;
             }
             else if (status == Replay.PlayerStatus.Stunned)
             {
-                idx += 4;
+                idx += (int)BrushTypes.HomeDarkest;
             }
             else if (status == Replay.PlayerStatus.Stupid)
             {
-                idx += 8;
+                idx += (int)BrushTypes.HomeStupid;
             }
 
             return playerBrushes[idx];
@@ -203,21 +203,21 @@ namespace BB2Replayer.ViewModel
             Color homeDarkestColor = ColorUtils.HsvToRgb(homeColorHSV);
             Color awayDarkestColor = ColorUtils.HsvToRgb(awayColorHSV);
 
-            playerBrushes[0] = CreatePlayerBrush(homeColor);
-            playerBrushes[1] = CreatePlayerBrush(awayColor);
+            playerBrushes[(int)BrushTypes.Home] = CreatePlayerBrush(homeColor);
+            playerBrushes[(int)BrushTypes.Away] = CreatePlayerBrush(awayColor);
 
-            playerBrushes[2] = CreatePlayerBrush(homeDarkerColor);
-            playerBrushes[3] = CreatePlayerBrush(awayDarkerColor);
+            playerBrushes[(int)BrushTypes.HomeDarker] = CreatePlayerBrush(homeDarkerColor);
+            playerBrushes[(int)BrushTypes.AwayDarker] = CreatePlayerBrush(awayDarkerColor);
 
-            playerBrushes[4] = CreatePlayerBrush(homeDarkestColor);
-            playerBrushes[5] = CreatePlayerBrush(awayDarkestColor);
+            playerBrushes[(int)BrushTypes.HomeDarkest] = CreatePlayerBrush(homeDarkestColor);
+            playerBrushes[(int)BrushTypes.AwayDarkest] = CreatePlayerBrush(awayDarkestColor);
             
-            playerBrushes[6] = CreateActivePlayerBrush(homeColor, Colors.White);
-            playerBrushes[7] = CreateActivePlayerBrush(awayColor, Colors.White);
+            playerBrushes[(int)BrushTypes.HomeActive] = CreateActivePlayerBrush(homeColor, Colors.White);
+            playerBrushes[(int)BrushTypes.AwayActive] = CreateActivePlayerBrush(awayColor, Colors.White);
 
             // The stupid slots reuse the darker colour with a light gray highlight.
-            playerBrushes[8] = CreateActivePlayerBrush(homeDarkerColor, Colors.LightGray);
-            playerBrushes[9] = CreateActivePlayerBrush(awayDarkerColor, Colors.LightGray);
+            playerBrushes[(int)BrushTypes.HomeStupid] = CreateActivePlayerBrush(homeDarkerColor, Colors.LightGray);
+            playerBrushes[(int)BrushTypes.AwayStupid] = CreateActivePlayerBrush(awayDarkerColor, Colors.LightGray);
         }
 
         private void CreateBlockBrushes()
@@ -273,7 +273,7 @@ namespace BB2Replayer.ViewModel
                 int direction = i % 8;
 
                 // Each block marker is drawn over its team's active-player disc.
-                Border border = new Border() { Background = playerBrushes[6+team] };
+                Border border = new Border() { Background = playerBrushes[(int)BrushTypes.HomeActive + team] };
                 blockBrushes[i].Visual = border;
 
                 Rectangle rect = new Rectangle() { Fill = blockBrush[direction], Width = 1, Height = 1 };

@@ -22,7 +22,7 @@ namespace BB2Replayer.ViewModel
         private string _tag;
         private string _image;
         private Brush _brush;
-        private Visibility _hightlightEnabled;
+        private Visibility _highlightEnabled;
         private BitmapImage _ballImage;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -73,10 +73,10 @@ namespace BB2Replayer.ViewModel
 
         public Visibility HighlightEnabled
         {
-            get => _hightlightEnabled;
+            get => _highlightEnabled;
             set
             {
-                _hightlightEnabled = value;
+                _highlightEnabled = value;
                 NotifyPropertyChanged("HighlightEnabled");
             }
         }
@@ -213,14 +213,14 @@ namespace BB2Replayer.ViewModel
         {
             for (int i = 0; i < PitchRows * PitchCols; i++)
             {
-                PitchCell row = new PitchCell
+                PitchCell cell = new PitchCell
                 {
                     HighlightEnabled = Visibility.Collapsed,
                     Brush = brushes.GetTransparentBrush(),
                     BallImage = null,
                     Value = "",
                 };
-                PitchCellCollection.Add(row);
+                PitchCellCollection.Add(cell);
             }
             SetCellTags();
         }

@@ -181,13 +181,13 @@ namespace BB2Replayer.ViewModel
                 if (currentMatch.Skills.Count > 0)
                 {
                     Properties.PlayerSkills = "";
-                    foreach (SkillType s in currentMatch.Skills)
+                    foreach (SkillType skill in currentMatch.Skills)
                     {
                         if (Properties.PlayerSkills.Length > 0)
                         {
                             Properties.PlayerSkills += '\n';
                         }
-                        Properties.PlayerSkills += s.GetLabel();
+                        Properties.PlayerSkills += skill.GetLabel();
                     }
                 }
                 else
@@ -197,13 +197,13 @@ namespace BB2Replayer.ViewModel
                 if (currentMatch.StatsStart.Casualties.Count > 0)
                 {
                     Properties.PlayerInjuries = "";
-                    foreach (CasualtyType i in currentMatch.StatsStart.Casualties)
+                    foreach (CasualtyType casualty in currentMatch.StatsStart.Casualties)
                     {
                         if (Properties.PlayerInjuries.Length > 0)
                         {
                             Properties.PlayerInjuries += '\n';
                         }
-                        Properties.PlayerInjuries += i.GetShortLabel();
+                        Properties.PlayerInjuries += casualty.GetShortLabel();
                     }
                 }
                 else

@@ -81,7 +81,7 @@ namespace BB2Replayer.Windows
             {
                 foreach (var child in TogglePanel.Children)
                 {
-                    if ((child as CheckBox) is CheckBox chkBox
+                    if (child is CheckBox chkBox
                         && chkBox.Name == $"Toggle{evt.Type.ToString()}")
                     {
                         return true == chkBox.IsChecked;

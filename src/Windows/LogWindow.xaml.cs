@@ -58,7 +58,7 @@ namespace BB2Replayer.Windows
             if (string.IsNullOrEmpty(LogSearchBox.Text))
                 return true;
             // Case-insensitive substring match.
-            return (item as LogEntry).Text.IndexOf(LogSearchBox.Text, StringComparison.OrdinalIgnoreCase) >= 0;
+            return logEntry.Text.IndexOf(LogSearchBox.Text, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         private void ErrorsOnlyBox_Checked(object sender, RoutedEventArgs e)

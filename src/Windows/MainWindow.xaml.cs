@@ -769,7 +769,7 @@ namespace BB2Replayer.Windows
                         return;
                     }
                     var urlWindow = UiUtils.ActivateWindow<GetReportUrlWindow>() as GetReportUrlWindow;
-                    urlWindow.SetReport(ReportType.Match, standing.Id.ToString());
+                    urlWindow.SetReport(ReportType.Match, standing.Id);
                     break;
                 case "OpenMatch":
                     if (standing.CompletionStatus == CompletionStatus.AdminResult)
@@ -867,7 +867,7 @@ namespace BB2Replayer.Windows
                     break;
 
                 default:
-                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag as string);
+                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag);
                     break;
             }
         }
@@ -887,7 +887,7 @@ namespace BB2Replayer.Windows
                     break;
 
                 default:
-                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag as string);
+                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag);
                     break;
             }
             // A standing without a team instance has no team report to show.
@@ -976,7 +976,7 @@ namespace BB2Replayer.Windows
                     return;
 
                 default:
-                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag as string);
+                    UiUtils.ErrorMessage(Logger, "Unexpected context menu tag " + senderMenu.Tag);
                     break;
             }
             if (reportType != ReportType.Unknown)
@@ -1045,7 +1045,7 @@ namespace BB2Replayer.Windows
                 App app = Application.Current as App;
 
                 // Allow for graceful shutdown if app is busy
-                MessageBoxResult answer = UiUtils.OKCancel(
+                MessageBoxResult answer = UiUtils.YesNo(
                     "Shutdown gracefully?",
                     "Application is busy (probably processing matches), click \"Yes\" to wait for current processing to "
                     + "finish (no new matches will be started), this may take a few minutes for large leagues. Once the "

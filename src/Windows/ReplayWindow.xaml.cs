@@ -351,7 +351,7 @@ namespace BB2Replayer.Windows
         private void EventIdBox_KeyDown(object sender, KeyEventArgs e)
         {
             // Pressing Enter applies the typed id in the same way as leaving the box.
-            if ((e.Key == Key.Return) || (e.Key == Key.Return))
+            if (e.Key == Key.Return)
             {
                 EventIdBox_LostFocus(sender, e);
             }

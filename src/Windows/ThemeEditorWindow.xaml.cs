@@ -54,17 +54,17 @@ namespace BB2Replayer.Windows
             // This builds a checkerboard so transparent colours stay visible. Each 8x8 tile fills
             // two 4x4 squares, top-left (0..4, 0..4) and bottom-right (4..8, 4..8).
             Int32 scale = 4;
-            Int32 s2 = scale * 2;
+            Int32 tileSize = scale * 2;
 
-            var dashedLine = new DrawingBrush
+            var checkerboard = new DrawingBrush
             {
                 TileMode = TileMode.Tile,
-                Viewport = new Rect(0, 0, s2, s2),
+                Viewport = new Rect(0, 0, tileSize, tileSize),
                 ViewportUnits = BrushMappingMode.Absolute,
                 Drawing = new GeometryDrawing
                 {
                     Brush = Brushes.LightGray,
-                    Geometry = Geometry.Parse($"M0,0 H{scale} V{scale} H{s2} V{s2} H{scale} V{scale} H0Z"),
+                    Geometry = Geometry.Parse($"M0,0 H{scale} V{scale} H{tileSize} V{tileSize} H{scale} V{scale} H0Z"),
                 }
             };
 
@@ -85,8 +85,8 @@ namespace BB2Replayer.Windows
                 var colorDisplayBorder = new Border
                 {
                     BorderThickness = new Thickness(2),
-                    BorderBrush = dashedLine,
-                    Background = dashedLine,
+                    BorderBrush = checkerboard,
+                    Background = checkerboard,
                 };
                 Grid.SetColumn(colorDisplayBorder, 1);
                 Grid.SetRow(colorDisplayBorder, row);

@@ -52,33 +52,33 @@ namespace BB2Replayer.ViewModel.DiceLuck
 
                 // Values read from the last event are the ones shown as match figures. Each key
                 // must exist there, or the indexer throws.
-                LuckEvent eventLog = _parser.MatchParser.EventLog.LuckEvents.Last();
-                Properties.HomeTotal = eventLog.Aggregators[(LuckType.Total, 0)];
-                Properties.AwayTotal = eventLog.Aggregators[(LuckType.Total, 1)];
+                LuckEvent lastEvent = _parser.MatchParser.EventLog.LuckEvents.Last();
+                Properties.HomeTotal = lastEvent.Aggregators[(LuckType.Total, 0)];
+                Properties.AwayTotal = lastEvent.Aggregators[(LuckType.Total, 1)];
 
-                Properties.HomeKickOff = eventLog.Aggregators[(LuckType.KickOff, 0)];
-                Properties.AwayKickOff = eventLog.Aggregators[(LuckType.KickOff, 1)];
+                Properties.HomeKickOff = lastEvent.Aggregators[(LuckType.KickOff, 0)];
+                Properties.AwayKickOff = lastEvent.Aggregators[(LuckType.KickOff, 1)];
 
-                Properties.HomeBlock = eventLog.Aggregators[(LuckType.Block, 0)];
-                Properties.AwayBlock = eventLog.Aggregators[(LuckType.Block, 1)];
+                Properties.HomeBlock = lastEvent.Aggregators[(LuckType.Block, 0)];
+                Properties.AwayBlock = lastEvent.Aggregators[(LuckType.Block, 1)];
 
-                Properties.HomeArmour = eventLog.Aggregators[(LuckType.Armour, 0)];
-                Properties.AwayArmour = eventLog.Aggregators[(LuckType.Armour, 1)];
+                Properties.HomeArmour = lastEvent.Aggregators[(LuckType.Armour, 0)];
+                Properties.AwayArmour = lastEvent.Aggregators[(LuckType.Armour, 1)];
 
-                Properties.HomeInjury = eventLog.Aggregators[(LuckType.Injury, 0)];
-                Properties.AwayInjury = eventLog.Aggregators[(LuckType.Injury, 1)];
+                Properties.HomeInjury = lastEvent.Aggregators[(LuckType.Injury, 0)];
+                Properties.AwayInjury = lastEvent.Aggregators[(LuckType.Injury, 1)];
 
-                Properties.HomeCasualty = eventLog.Aggregators[(LuckType.Casualty, 0)];
-                Properties.AwayCasualty = eventLog.Aggregators[(LuckType.Casualty, 1)];
+                Properties.HomeCasualty = lastEvent.Aggregators[(LuckType.Casualty, 0)];
+                Properties.AwayCasualty = lastEvent.Aggregators[(LuckType.Casualty, 1)];
 
-                Properties.HomeMove = eventLog.Aggregators[(LuckType.Move, 0)];
-                Properties.AwayMove = eventLog.Aggregators[(LuckType.Move, 1)];
+                Properties.HomeMove = lastEvent.Aggregators[(LuckType.Move, 0)];
+                Properties.AwayMove = lastEvent.Aggregators[(LuckType.Move, 1)];
 
-                Properties.HomeBallHandling = eventLog.Aggregators[(LuckType.Ball, 0)];
-                Properties.AwayBallHandling = eventLog.Aggregators[(LuckType.Ball, 1)];
+                Properties.HomeBallHandling = lastEvent.Aggregators[(LuckType.Ball, 0)];
+                Properties.AwayBallHandling = lastEvent.Aggregators[(LuckType.Ball, 1)];
 
-                Properties.HomeMisc = eventLog.Aggregators[(LuckType.Misc, 0)];
-                Properties.AwayMisc = eventLog.Aggregators[(LuckType.Misc, 1)];
+                Properties.HomeMisc = lastEvent.Aggregators[(LuckType.Misc, 0)];
+                Properties.AwayMisc = lastEvent.Aggregators[(LuckType.Misc, 1)];
 
                 // Starts the view on the first event, so the setter finishes with a current event
                 // selected.
@@ -148,14 +148,14 @@ namespace BB2Replayer.ViewModel.DiceLuck
             x.Add(0);
             y.Add(0);
 
-            foreach (LuckEvent eventLog in Parser.MatchParser.EventLog.LuckEvents)
+            foreach (LuckEvent luckEvent in Parser.MatchParser.EventLog.LuckEvents)
             {
-                if (eventLog.Aggregators.ContainsKey(key))
+                if (luckEvent.Aggregators.ContainsKey(key))
                 {
-                    x.Add(eventLog.LuckEventId);
-                    y.Add(eventLog.Aggregators[key]);
+                    x.Add(luckEvent.LuckEventId);
+                    y.Add(luckEvent.Aggregators[key]);
 
-                    maxAbsY = Max(maxAbsY, Abs(eventLog.Aggregators[key]));
+                    maxAbsY = Max(maxAbsY, Abs(luckEvent.Aggregators[key]));
                 }
             }
 
